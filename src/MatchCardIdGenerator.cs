@@ -1,0 +1,10 @@
+public class MatchCardIdGenerator
+{
+    private int id;
+
+    public int GenerateId()
+    {
+        id++;
+        return id;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class QueuedEmote
+{
+    public long userId;
+    public EmoteType emoteType;
+}

@@ -1,0 +1,10 @@
+namespace WebSocketEvents
+{
+    using SocketIO;
+    using UnityEngine;
+    using UnityEngine.Events;
+    using WebSocketSharp;
+
+    public class ConnectedEvent : UnityEvent { }
+    public class MessageReceivedEvent : UnityEvent<Message> { }
+}
