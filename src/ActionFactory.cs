@@ -1,10 +1,11 @@
 using UnityEngine;
+using WebSocketEvents;
 
 public class ActionFactory : Singleton<ActionFactory>
 {
     public int nextActionId = 1;
 
-    public PlayTurnAction CreatePlayCardAction(MatchPlayer actionOrigin, int cardId, bool upsideDown, int modifierCardId, CardType jokerChoice, LuckOutcomeType luckOutcomeType)
+    public PlayTurnAction CreatePlayCardAction(MatchPlayer actionOrigin, int cardId, bool upsideDown = false, int modifierCardId = -1, CardType jokerChoice = CardType.NONE, LuckOutcomeType luckOutcomeType = LuckOutcomeType.NONE)
     {
 
         GameObject go = new GameObject("PlayCardAction");
@@ -33,7 +34,7 @@ public class ActionFactory : Singleton<ActionFactory>
         GameObject go = new GameObject("PlayCardAction");
         PlayTurnAction action = go.AddComponent<PlayTurnAction>();
         MatchPlayer actionOrigin = Singleton<MatchViewController>.Instance.Match.GetPlayer(playTurnActionData.actionOriginId);
-        action.Init(playTurnActionData.cardId, actionOrigin, playTurnActionData.cardId, playTurnActionData.upsideDown, playTurnActionData.modifierCardId, playTurnActionData.jokerChoice, playTurnActionData.luckOutcomeType, playTurnActionData.playedOffensively);
+        action.Init(playTurnActionData.actionId, actionOrigin, playTurnActionData.cardId, playTurnActionData.upsideDown, playTurnActionData.modifierCardId, playTurnActionData.jokerChoice, playTurnActionData.luckOutcomeType, playTurnActionData.playedOffensively);
 
         return action;
     }

@@ -9,7 +9,7 @@ public class CoinRewardViewController : MonoBehaviour
 
     private bool skipRequest;
 
-    public void ShowCoinReward(int amount, Vector3 startPos, Transform container, Action callback = null, int itemCount = 20, float posSpread = 100, float angleSpread = 90, float baseSpeed = 400, float accel = 1500)
+    public void ShowCoinReward(int amount, Vector3 startPos, Transform container = null, Action callback = null, int itemCount = 20, float posSpread = 100, float angleSpread = 90, float baseSpeed = 400, float accel = 1500)
     {
         skipRequest = false;
         Timing.RunCoroutine(_ShowCoinReward(amount, startPos, container, callback, itemCount, posSpread, angleSpread, baseSpeed, accel));

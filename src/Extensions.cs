@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using GALSAREN;
 
 public static class ArenaTypeExtensions

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Generic.String;
 using MEC;
 using TMPro;
 using UnityEngine;

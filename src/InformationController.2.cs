@@ -37,7 +37,7 @@ public class HardCurrencyPurchaseInfo
     public string receipt;
 }
 
-public class KitPurchaseInfo
+public partial class KitPurchaseInfo
 {
     public KitIapType kitIapType;
     public long purchaseDate;

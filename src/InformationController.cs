@@ -1,7 +1,7 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using Phantom;
-using GameDataBuilder;
+using WebSocketEvents;
 
 public class InformationController : Singleton<InformationController>
 {

@@ -1,14 +1,12 @@
+using System;
 using Newtonsoft.Json;
 using UnityEngine.Purchasing;
 
-public class KitPurchaseInfo 
+public partial class KitPurchaseInfo 
 {
-    public KitIapType kitIapType;
-    public long purchaseDate;
-
     public void SetFromPurchaseEvent(PurchaseEventArgs purchaseEventArgs)
     {
-        purchaseDate = purchaseEventArgs.purchasedProduct.receiptDate.GetMsFromUtcStartingPoint();
-        kitIapType = IAPManager.GetKitIapTypeById(purchaseEventArgs.purchasedProduct.definition.id);
+        purchaseDate = TimeUtils.GetEpochTime();
+        kitIapType = (KitIapType) Enum.Parse(typeof(KitIapType), purchaseEventArgs.purchasedProduct.definition.id);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Generic.String;
 using Phantom;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Assertions;
 using System.Collections.Generic;
+using WebSocketEvents;
 
 [Serializable]
 public class ToolDictionary : SerializableDictionary<ToolType, LocalPlayerTool>

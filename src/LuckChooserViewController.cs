@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WebSocketEvents;
 
 public class LuckChooserViewController : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using Coffee.UIExtensions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GALSAREN = MatchCardContext;
 
 public abstract class MatchCardItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBeginDragHandler, IDragHandler, IEndDragHandler {
     public static float HIGH_SCALE      = 2.1F;

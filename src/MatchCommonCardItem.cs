@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using GALSAREN = MatchCardContext;
 
 public class MatchCommonCardItem : MatchCardItem {
 	public Image offensiveCardIcon;
@@ -52,7 +51,7 @@ public class MatchCommonCardItem : MatchCardItem {
 	}
 
 	public override CardType GetActiveCardType() {
-		return match.GetOffensivePlayer() == owner ? ((GALSAREN.MatchCommonCardInfo)cardInfo).OffensiveCardType : ((GALSAREN.MatchCommonCardInfo)cardInfo).DefensiveCardType;
+		return match.GetOffensivePlayer() == owner ? ((MatchCommonCardInfo)cardInfo).OffensiveCardType : ((MatchCommonCardInfo)cardInfo).DefensiveCardType;
 	}
 
 	protected override void SetMaterial(Material material) {
@@ -60,10 +59,10 @@ public class MatchCommonCardItem : MatchCardItem {
 		defensiveCardIcon.material = material;
 	}
 
-	public override void Initialize(GALSAREN.MatchCardInfo cardInfo, MatchPlayer owner, GALSAREN.Match match) {
+	public override void Initialize(MatchCardInfo cardInfo, MatchPlayer owner, GALSAREN.Match match) {
 		base.Initialize(cardInfo, owner, match);
 
-		var commonCardInfo = (GALSAREN.MatchCommonCardInfo)cardInfo;
+		var commonCardInfo = (MatchCommonCardInfo)cardInfo;
 
 		offensiveCardIcon.sprite = Singleton<ResourcesController>.Instance.GetSprite(commonCardInfo.OffensiveCardType.GetSpriteName(owner.IsLocal()));
 		defensiveCardIcon.sprite = Singleton<ResourcesController>.Instance.GetSprite(commonCardInfo.DefensiveCardType.GetSpriteName(owner.IsLocal()));
@@ -74,7 +73,7 @@ public class MatchCommonCardItem : MatchCardItem {
 	public override void ResetView() {
 		base.ResetView();
 
-		var commonCardInfo = (GALSAREN.MatchCommonCardInfo)cardInfo;
+		var commonCardInfo = (MatchCommonCardInfo)cardInfo;
 
 		SetSide(commonCardInfo.UpsideDown);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using GALSAREN = MatchCardContext;
 
 public class MatchSpecialCardItem : MatchCardItem {
 	public Image cardIcon;
@@ -11,17 +10,17 @@ public class MatchSpecialCardItem : MatchCardItem {
 	}
 
 	public override CardType GetActiveCardType() {
-		return ((GALSAREN.MatchSpecialCardInfo)cardInfo).CardType;
+		return ((MatchSpecialCardInfo)cardInfo).CardType;
 	}
 
 	protected override void SetMaterial(Material material) {
 		cardIcon.material = material;
 	}
 
-	public override void Initialize(GALSAREN.MatchCardInfo cardInfo, MatchPlayer owner, GALSAREN.Match match) {
+	public override void Initialize(MatchCardInfo cardInfo, MatchPlayer owner, GALSAREN.Match match) {
 		base.Initialize(cardInfo, owner, match);
 
-		var specialCardInfo = (GALSAREN.MatchSpecialCardInfo)cardInfo;
+		var specialCardInfo = (MatchSpecialCardInfo)cardInfo;
 
 		cardIcon.sprite = Singleton<ResourcesController>.Instance.GetSprite(specialCardInfo.CardType.GetSpriteName(owner.IsLocal()));
 	}

@@ -6,6 +6,7 @@ using GALSAREN;
 using Facebook.Unity;
 using Newtonsoft.Json;
 using TMPro;
+using WebSocketEvents;
 
 public class MatchViewController: Singleton<MatchViewController>, INavigatable
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using MEC;
 using TMPro;
 using UnityEngine;
+using WebSocketEvents;
 
 public class PackRewardViewController : Panel
 {

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using WebSocketEvents;
 
 public class RedeemCodeViewController : Panel
 {
@@ -49,7 +50,7 @@ public class RedeemCodeViewController : Panel
         });
     }
 
-    public virtual void HandleNavigationBack()
+    public override void HandleNavigationBack()
     {
         if (!allowInput)
             return;

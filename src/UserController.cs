@@ -108,7 +108,7 @@ public static class UserController
     /// <summary>
     /// Try to change a special card in the deck
     /// </summary>
-	public static void ChangeCardInDeck(int position, CardType card, System.Action<UserServiceResult> viewControllerCallback)
+	public static void ChangeCardInDeck(int position, CardType card, System.Action<UserServiceResult> viewControllerCallback = null)
 	{
 		ObsCollection<CardType> deck = Singleton<InformationController>.Instance.UserInfo.specialCardsDeck;
 		CardType previousCard = CardType.NONE;

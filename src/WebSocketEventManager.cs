@@ -17,6 +17,7 @@ using UnityEngine.Events;
 using WebSocketSharp;
 using Debug = UnityEngine.Debug;
 using ErrorEventArgs = WebSocketSharp.ErrorEventArgs;
+using WebSocketEvents;
 
 public class WebSocketEventManager : Singleton<WebSocketEventManager>
 {
@@ -138,7 +139,7 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 	{
 		connectState = ConnectState.DISCONNECTED;
 
-		if (socket != null && socket.IsConnected)
+		if (socket != null && socket.ReadyState == WebSocketState.Open)
 		{
 			socket.Close();
 		}
@@ -253,7 +254,7 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 
 	public void SendMessage(Message message)
 	{
-		if (socket == null || !socket.IsConnected)
+		if (socket == null || socket.ReadyState != WebSocketState.Open)
 		{
 			ClientMessage clientMessage = message as ClientMessage;
 

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
+using WebSocketEvents;
 
 namespace Phantom
 {

@@ -1,6 +1,5 @@
 namespace WebSocketEvents
 {
-    using SocketIO;
     using UnityEngine;
     using UnityEngine.Events;
     using WebSocketSharp;

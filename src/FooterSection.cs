@@ -1,0 +1,9 @@
+/// <summary>
+/// Sections of the menu footer.
+/// </summary>
+public enum FooterSection
+{
+    HOME,
+    CARDS,
+    SHOP
+}

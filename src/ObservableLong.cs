@@ -1,0 +1,6 @@
+using Newtonsoft.Json;
+
+[JsonConverter(typeof(ObservableJsonConverter))]
+public class ObservableLong : Observable<long>
+{
+}

@@ -1,0 +1,20 @@
+/*
+ * The trophy card of the pack reward screen, showing the trophies the pack gives. It moves in with
+ * its AnchoredPositionTransition and fades out with its FadeTransition (both driven by
+ * PackRewardViewController); the trophies then fly from it to the header.
+ */
+using TMPro;
+using UnityEngine;
+
+public class RewardTrophyCardItem : MonoBehaviour
+{
+    public TextMeshProUGUI amountLabel;
+
+    public void Initialize(int amount)
+    {
+        if (amountLabel != null)
+        {
+            amountLabel.text = amount.ToString();
+        }
+    }
+}

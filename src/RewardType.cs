@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of daily reward.
+/// </summary>
+public enum RewardType
+{
+    GOLD,
+    TROPHIES,
+    FAN_BOOST
+}

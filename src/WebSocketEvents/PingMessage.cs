@@ -1,0 +1,10 @@
+namespace WebSocketEvents
+{
+    public class PingMessage : Message
+    {
+        public PingMessage()
+        {
+            Type = GameMessageType.PING;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace WebSocketEvents
+{
+    public class PongMessage : Message
+    {
+        public PongMessage()
+        {
+            Type = GameMessageType.PONG;
+        }
+    }
+}

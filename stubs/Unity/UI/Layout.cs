@@ -1,0 +1,82 @@
+// Stand-in for the layout and scrolling parts of Unity UI (UnityEngine.UI): ScrollRect,
+// LayoutElement, LayoutGroup and GridLayoutGroup. No layout is computed; they keep their values.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour
+    {
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
+        private Vector2 m_NormalizedPosition;
+
+        public RectTransform content;
+        public bool horizontal = true;
+        public bool vertical = true;
+        public Vector2 velocity;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+
+        public Vector2 normalizedPosition
+        {
+            get { return m_NormalizedPosition; }
+            set
+            {
+                if (m_NormalizedPosition.x != value.x || m_NormalizedPosition.y != value.y)
+                {
+                    m_NormalizedPosition = value;
+                    onValueChanged.Invoke(m_NormalizedPosition);
+                }
+            }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.x; }
+            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.y; }
+            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
+        }
+
+        public void StopMovement()
+        {
+            velocity = Vector2.zero;
+        }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public bool ignoreLayout;
+        public float minWidth = -1;
+        public float minHeight = -1;
+        public float preferredWidth = -1;
+        public float preferredHeight = -1;
+        public float flexibleWidth = -1;
+        public float flexibleHeight = -1;
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+    }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public enum Constraint
+        {
+            Flexible,
+            FixedColumnCount,
+            FixedRowCount
+        }
+
+        public Vector2 cellSize = new Vector2(100, 100);
+        public Vector2 spacing;
+        public Constraint constraint;
+        public int constraintCount = 2;
+    }
+}
