@@ -105,7 +105,8 @@ public static class GameStart
         var message = new
         {
             type = GameMessageType.INITIAL_DATA.ToString(),
-            userInfoJson = JsonConvert.SerializeObject(new { accountInfo = UserInfo.GetTestData().accountInfo }),
+            // The test user; properties that need a running game are left out.
+            userInfoJson = JsonConvert.SerializeObject(UserInfo.GetTestData(), new JsonSerializerSettings { Error = (sender, e) => e.ErrorContext.Handled = true }),
             gameDataJson = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "GameData.json"))
         };
         WebSocketEventManager.Instance.OnMessageReceivedEvent.Invoke(Message.ParseMessage(JsonConvert.SerializeObject(message)));
@@ -156,11 +157,14 @@ public static class GameStart
         remoteTool.matchViewController = match;
         match.tools[ToolType.REMOTE] = remoteTool;
 
-        var templates = new GameObject("Templates");
-        templates.transform.SetParent(match.transform, false);
-        templates.SetActive(false);
-        match.commonCardTemplate = Add(templates, "commonCardTemplate", typeof(MatchCommonCardItem), typeof(CardAnimator), typeof(CanvasGroup)).gameObject;
-        match.specialCardTemplate = Add(templates, "specialCardTemplate", typeof(MatchSpecialCardItem), typeof(CardAnimator), typeof(CanvasGroup)).gameObject;
+        // Card templates are inactive: a card shows once Initialize puts it in the hand.
+        match.commonCardTemplate = Add(match.gameObject, "commonCardTemplate", typeof(MatchCommonCardItem), typeof(CardAnimator), typeof(CanvasGroup)).gameObject;
+        match.specialCardTemplate = Add(match.gameObject, "specialCardTemplate", typeof(MatchSpecialCardItem), typeof(CardAnimator), typeof(CanvasGroup)).gameObject;
+        match.commonCardTemplate.SetActive(false);
+        match.specialCardTemplate.SetActive(false);
+        var headline = match.headlineViewController;
+        headline.headlineLetter = Add(headline.gameObject, "headlineLetter", typeof(TMPro.TextMeshProUGUI), typeof(Canvas), typeof(TransitionObserver)).transform;
+        headline.headlineLetter.gameObject.SetActive(false);
 
         FillLayout(match.gameObject);
         for (int i = 0; i < 6; i++)
@@ -171,6 +175,9 @@ public static class GameStart
         {
             Add<LuckChooserCardItem>(match.luckChooserViewController.panel.gameObject, "LuckCard" + i);
         }
+        Add<UnityEngine.UI.Image>(match.coinLocalGo, "Picture");
+        Add<UnityEngine.UI.Image>(match.coinRemoteGo, "Picture");
+        match.luckChooserViewController.spinWheelHand.AddComponent<AnimationController>();
         match.luckChooserViewController.swipeDetector.scrollRect = match.luckChooserViewController.luckScrollRect;
         match.emoteButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(match.emoteViewController.Toggle);
         return match;
