@@ -192,6 +192,17 @@ public class FoulTests : MonoBehaviour
                 yield return null;
             }
         }
+
+        // A penalty gives the attacker a luck choice, which is a turn of its own.
+        if (p1.hasLuckChoice)
+        {
+            action = Singleton<ActionFactory>.Instance.CreatePlayCardAction(p1, -1, false, luckOutcomeType: luckOutcomeType);
+            match.AddActionToQueue(action);
+            while (match.HasActions() && !action.FullyExecuted)
+            {
+                yield return null;
+            }
+        }
     }
 
     /// <summary>
@@ -692,6 +703,17 @@ public class FoulTests : MonoBehaviour
             match.AddActionToQueue(action);
 
             // Wait until action to play card has being executed
+            while (match.HasActions() && !action.FullyExecuted)
+            {
+                yield return null;
+            }
+        }
+
+        // A penalty gives the attacker a luck choice, which is a turn of its own.
+        if (p1.hasLuckChoice)
+        {
+            action = Singleton<ActionFactory>.Instance.CreatePlayCardAction(p1, -1, false, luckOutcomeType: luckOutcomeType);
+            match.AddActionToQueue(action);
             while (match.HasActions() && !action.FullyExecuted)
             {
                 yield return null;

@@ -191,6 +191,15 @@ public class KickTests : MonoBehaviour {
         while (match.HasActions() && !action.FullyExecuted) {
             yield return null;
         }
+
+        // A tied shot gives the attacker a luck choice, which is a turn of its own.
+        if (p1.hasLuckChoice) {
+            action = Singleton<ActionFactory>.Instance.CreatePlayCardAction(p1, -1, false, luckOutcomeType: luckOutcomeType);
+            match.AddActionToQueue(action);
+            while (match.HasActions() && !action.FullyExecuted) {
+                yield return null;
+            }
+        }
     }
 
     private static MatchInfo CreateKickMatchInfo() {
