@@ -159,24 +159,6 @@ namespace UnityEngine
             }
         }
 
-        public Color32[] GetPixels32()
-        {
-            Color32[] result = new Color32[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                result[i] = pixels[i];
-            }
-            return result;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            for (int i = 0; i < pixels.Length && i < colors.Length; i++)
-            {
-                pixels[i] = colors[i];
-            }
-        }
-
         public void Apply()
         {
         }
@@ -185,26 +167,20 @@ namespace UnityEngine
         {
         }
 
-        // Decodes PNG data (other formats keep the texture as a blank 8x8 and answer false).
+        // No image decoding here: the texture stays a blank 8x8 and keeps the bytes it was given.
         public bool LoadImage(byte[] data)
         {
-            int w;
-            int h;
-            Color32[] decoded = PngCodec.Decode(data, out w, out h);
-            if (decoded == null)
-            {
-                Resize(8, 8);
-                return false;
-            }
-            Resize(w, h);
-            SetPixels32(decoded);
-            return true;
+            imageData = data;
+            Resize(8, 8);
+            return data != null && data.Length > 0;
         }
 
         public byte[] EncodeToPNG()
         {
-            return PngCodec.Encode(GetPixels32(), widthValue, heightValue);
+            return imageData ?? new byte[0];
         }
+
+        private byte[] imageData;
     }
 
     public sealed class Sprite : Object
