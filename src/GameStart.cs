@@ -20,6 +20,7 @@ public static class GameStart
     public static void Main(string[] args)
     {
         RegisterScenes();
+        Device.Start();
         SceneManager.LoadScene("Splash");
         EngineLoop.Run();
     }
@@ -53,6 +54,9 @@ public static class GameStart
     {
         var root = Root("General");
         AddSingletons(root);
+        FillLayout(root);
+        var socket = root.GetComponentInChildren<WebSocketEventManager>(true);
+        socket.connectAttemptLabel.transform.SetParent(socket.reconnectPanel.transform, false);
         root.SetActive(true);
     }
 
@@ -60,7 +64,7 @@ public static class GameStart
     {
         var root = Root("Menu");
         var menu = Add<MenuViewController>(root, "MenuViewController");
-        foreach (var field in typeof(MenuViewController).GetFields())
+        foreach (var field in typeof(MenuViewController).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
         {
             if (field.FieldType != typeof(MatchViewController))
             {
@@ -70,9 +74,53 @@ public static class GameStart
             }
         }
         menu.cardInfoViewController.cardsViewController = menu.cardsViewController;
+        menu.starterKitViewController.kitIapType = KitIapType.STARTER;
+        menu.proKitViewController.kitIapType = KitIapType.PRO;
         menu.matchViewController = AddMatchView(root, menu);
 
+        // The footer's tabs (the Home tab selected) and the cells of the Cards screen; the footer
+        // is shown as the scene starts.
+        var footer = menu.footerViewController;
+        footer.toggleContainer = Add<RectTransform>(LayoutParent(footer).gameObject, "toggleContainer");
+        var tabs = footer.toggleContainer.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+        foreach (FooterSection section in Enum.GetValues(typeof(FooterSection)))
+        {
+            var tab = (FooterNavigationSection)Add(footer.toggleContainer.gameObject, section.ToString(), typeof(FooterNavigationSection), typeof(UnityEngine.UI.Toggle), typeof(TransitionObserver));
+            tab.section = section;
+            tab.GetComponent<UnityEngine.UI.Toggle>().group = tabs;
+            tab.GetComponent<UnityEngine.UI.Toggle>().SetIsOnWithoutNotify(section == FooterSection.HOME);
+            SetField(menu.menuTutorialViewController, section.ToString().ToLowerInvariant() + "Toggle", tab);
+        }
+        footer.panel.gameObject.SetActive(true);
+
+        // Reward templates carry the components the code looks up on their clones.
+        var pack = menu.packRewardViewController;
+        menu.coinRewardViewController.coinRewardTemplate = Template(menu.coinRewardViewController, "coinRewardTemplate", typeof(RewardCoin));
+        menu.trophyRewardViewController.trophyRewardTemplate = Template(menu.trophyRewardViewController, "trophyRewardTemplate", typeof(RewardTrophy));
+        menu.fanBoostRewardViewController.rewardFanBoostTemplate = Template(menu.fanBoostRewardViewController, "rewardFanBoostTemplate", typeof(RewardFanBoost));
+        pack.coinCardRewardTemplate = Template(pack, "coinCardRewardTemplate", typeof(RewardCoinCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
+        pack.trophyCardRewardTemplate = Template(pack, "trophyCardRewardTemplate", typeof(RewardTrophyCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
+        pack.commonCardRewardTemplate = Template(pack, "commonCardRewardTemplate", typeof(RewardCommonCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
+        pack.specialCardRewardTemplate = Template(pack, "specialCardRewardTemplate", typeof(RewardSpecialCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
+        foreach (CardType card in Singleton<InformationController>.Instance.GameData.CardDatas.Keys)
+        {
+            var item = Add<CommonCardItem>(LayoutParent(menu.cardsViewController).gameObject, card.ToString());
+            item.cardType = card;
+            Add<UnityEngine.UI.Button>(item.gameObject, "button");
+        }
         FillLayout(root);
+
+        // The arenas of the home screen's carousel.
+        var arenas = menu.homeViewController.arenaScrollRectSnap;
+        arenas.scrollRect.content = Add<RectTransform>(arenas.scrollRect.gameObject, "content");
+        foreach (ArenaType arena in Enum.GetValues(typeof(ArenaType)))
+        {
+            if (arena != ArenaType.TUTORIAL)
+            {
+                Add<ArenaItem>(arenas.scrollRect.content.gameObject, arena.ToString()).arenaType = arena;
+            }
+        }
+
         root.SetActive(true);
     }
 
@@ -167,6 +215,9 @@ public static class GameStart
         headline.headlineLetter.gameObject.SetActive(false);
 
         FillLayout(match.gameObject);
+        // The two drop zones side by side: a card dropped on one is not on the other.
+        match.cardDropZoneNormal.transform.localPosition = new Vector3(-150f, 0f, 0f);
+        match.cardDropZoneUpsideDown.transform.localPosition = new Vector3(150f, 0f, 0f);
         for (int i = 0; i < 6; i++)
         {
             Add<JokerChooserCardItem>(match.jokerChooserViewController.container.gameObject, "JokerCard" + i);
@@ -181,6 +232,16 @@ public static class GameStart
         match.luckChooserViewController.swipeDetector.scrollRect = match.luckChooserViewController.luckScrollRect;
         match.emoteButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(match.emoteViewController.Toggle);
         return match;
+    }
+
+    /// <summary>
+    /// A hidden template in the owner's layout, with the components its clones need.
+    /// </summary>
+    static GameObject Template(Component owner, string name, params Type[] components)
+    {
+        var template = Add(LayoutParent(owner).gameObject, name, components).gameObject;
+        template.SetActive(false);
+        return template;
     }
 
     static GameObject Root(string name)
@@ -245,6 +306,7 @@ public static class GameStart
 
     static void FillLayout(Component component)
     {
+        var parent = LayoutParent(component);
         for (var type = component.GetType(); type.Assembly == typeof(GameStart).Assembly; type = type.BaseType)
         {
             foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -262,14 +324,14 @@ public static class GameStart
                         array = Array.CreateInstance(field.FieldType.GetElementType(), length);
                         for (int i = 0; i < length; i++)
                         {
-                            array.SetValue(Blank(component, field.Name + i, field.FieldType.GetElementType()), i);
+                            array.SetValue(Blank(parent, field.Name + i, field.FieldType.GetElementType()), i);
                         }
                         field.SetValue(component, array);
                     }
                 }
                 else if (IsLayout(field.FieldType) && field.GetValue(component) as UnityEngine.Object == null)
                 {
-                    field.SetValue(component, Blank(component, field.Name, field.FieldType));
+                    field.SetValue(component, Blank(parent, field.Name, field.FieldType));
                 }
             }
         }
@@ -285,10 +347,31 @@ public static class GameStart
             && !type.Name.EndsWith("Controller") && !typeof(LocalPlayerTool).IsAssignableFrom(type);
     }
 
-    static object Blank(Component owner, string name, Type type)
+    /// <summary>
+    /// Where a component's layout goes: a menu screen's (or popup's) layout lies in its panel, so
+    /// that it shows and hides with it; the match view keeps its layout beside its panels.
+    /// </summary>
+    static Transform LayoutParent(Component owner)
+    {
+        var field = owner.GetType().GetField("panel");
+        for (var t = owner.transform; t != null; t = t.parent)
+        {
+            if (field == null || field.FieldType != typeof(TransitionObserver) || t.GetComponent<MatchViewController>() != null)
+            {
+                return owner.transform;
+            }
+        }
+        if (field.GetValue(owner) as TransitionObserver == null)
+        {
+            field.SetValue(owner, Blank(owner.transform, "panel", typeof(TransitionObserver)));
+        }
+        return ((TransitionObserver)field.GetValue(owner)).transform;
+    }
+
+    static object Blank(Transform parent, string name, Type type)
     {
         var go = new GameObject(name);
-        go.transform.SetParent(owner.transform, false);
+        go.transform.SetParent(parent, false);
         if (type == typeof(GameObject))
         {
             return go;

@@ -188,8 +188,9 @@ namespace StandInServer
                 info.GooglePlayId = googlePlayId;
                 info.FacebooId = facebookToken;
                 account.Stats.TimePackRewardAvailableDate = now;
-                byId[info.UserId] = account;
+                // Stored first: an account that could not be written does not exist.
                 Save(account);
+                byId[info.UserId] = account;
                 return account;
             }
         }

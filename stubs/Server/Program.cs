@@ -8,7 +8,8 @@ namespace StandInServer
     /// <summary>
     /// Where the server listens and keeps its accounts. The port comes from `--port N`, else the
     /// environment variable SERVER_PORT, else 8787; the accounts folder from `--data DIR`, else
-    /// DATA_DIR, else "data" under the working directory. It only listens on 127.0.0.1.
+    /// DATA_DIR, else "data" under the working directory (a ServerSettings.json there overrides the
+    /// shipped one). It only listens on 127.0.0.1.
     /// </summary>
     public sealed class Settings
     {
@@ -99,7 +100,7 @@ namespace StandInServer
                 return 2;
             }
 
-            ServerData data = ServerData.Load(settings.ContentDir);
+            ServerData data = ServerData.Load(settings.ContentDir, settings.DataDir);
             AccountStore accounts = new AccountStore(settings.DataDir, data);
             MatchService matches = new MatchService(data, accounts);
             MessageHandlers handlers = new MessageHandlers(data, accounts, matches);

@@ -24,7 +24,11 @@ namespace StandInServer
         /// <summary>Common card types: the keys of the configuration's cardDatas.</summary>
         public List<string> CommonCards { get; private set; }
 
-        public static ServerData Load(string folder)
+        /// <summary>
+        /// Loads the data files from folder; a ServerSettings.json in the accounts folder (dataDir)
+        /// takes the place of the shipped one.
+        /// </summary>
+        public static ServerData Load(string folder, string dataDir)
         {
             var data = new ServerData();
             data.GameDataJson = JObject.Parse(Read(folder, "GameData.json"));
@@ -38,7 +42,7 @@ namespace StandInServer
                 data.RedeemCodes[pair.Key.Trim()] = pair.Value;
             }
             data.Store = JsonConvert.DeserializeObject<StoreData>(Read(folder, "Store.json"));
-            data.Settings = JsonConvert.DeserializeObject<ServerSettings>(Read(folder, "ServerSettings.json"));
+            data.Settings = JsonConvert.DeserializeObject<ServerSettings>(Read(File.Exists(Path.Combine(dataDir, "ServerSettings.json")) ? dataDir : folder, "ServerSettings.json"));
             data.CommonCards = (data.Game.CardDatas ?? new Dictionary<string, JObject>()).Keys.ToList();
             data.Check();
             return data;

@@ -109,6 +109,8 @@ namespace UnityEngine.SceneManagement
             loaded.Clear();
             activeScene = "";
             buildingScene = null;
+            // A fresh engine: the listeners of the objects it destroyed go too.
+            sceneLoaded = null;
         }
 
         public static int sceneCount

@@ -1,0 +1,223 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.TestTools;
+using WebSocketEvents;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The start of the game as the program runs it (scene "Splash"), against the stand-in backend
+/// running as its own process: sign-in, connection, the menu, and the error paths on the way.
+/// </summary>
+public class StartTests
+{
+    private const int MaxFrames = 60 * 60;
+    private const string ReturningSession = "returning-session";
+
+    private BackendProcess backend;
+
+    [SetUp]
+    public void SetUp()
+    {
+        backend = new BackendProcess();
+        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+    }
+
+    [TearDown]
+    public void TearDown()
+    {
+        backend.Dispose();
+        Environment.SetEnvironmentVariable("BALANCER_URL", null);
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator NewPlayerIsRegisteredAsGuestAndGoesIntoTheTutorialMatch()
+    {
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => MatchOpen, "the tutorial match");
+
+        Assert.AreEqual(1, backend.AccountCount);
+        Assert.AreEqual(1, backend.Logged("registerGuest -> 200"));
+        StringAssert.StartsWith("session=", PlayerPrefs.GetString("PHANTOM_COOKIE", ""));
+        Assert.IsFalse(Object.FindObjectOfType<HomeViewController>().panel.gameObject.activeSelf);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator ReturningPlayerSignsInWithTheStoredCookieAndSeesTheHomeScreen()
+    {
+        SeedReturningAccount();
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => HomeOpen, "the home screen");
+
+        var menu = Object.FindObjectOfType<MenuViewController>();
+        Assert.AreEqual("Tester", menu.homeViewController.userAlias.text);
+        Assert.AreEqual("3", menu.headerViewController.levelLabel.text);
+        Assert.AreEqual("60/100", menu.headerViewController.experienceLabel.text);
+        StringAssert.EndsWith(" 250", menu.headerViewController.softCurrencyLabel.text);
+        StringAssert.EndsWith(" 7", menu.headerViewController.hardCurrencyLabel.text);
+        var tabs = menu.footerViewController.toggleContainer.GetComponentsInChildren<FooterNavigationSection>();
+        CollectionAssert.AreEqual(new[] { FooterSection.HOME, FooterSection.CARDS, FooterSection.SHOP }, tabs.Select(t => t.section));
+        Assert.IsTrue(tabs[0].GetComponent<UnityEngine.UI.Toggle>().isOn);
+        Assert.AreEqual(1, backend.AccountCount);
+        Assert.AreEqual(0, backend.Logged("registerGuest"));
+
+        // Back on the home screen asks whether to exit; No keeps the game.
+        Input.PressKey(KeyCode.Escape);
+        yield return Until(() => AlertShows(LocKey.EXIT_GAME), "the exit question");
+        AlertViewController.Instance.ButtonClick(1);
+        yield return Until(() => !AlertViewController.Instance.panel.gameObject.activeSelf, "the alert to close");
+        Assert.IsTrue(HomeOpen);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator BalancerNotAnsweringShowsRetryAndRetrySucceedsOnceItAnswers()
+    {
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => AlertShows(LocKey.SPLASH_ERROR_LOADING_GAME_SETTINGS), "the retry alert");
+
+        backend.Start();
+        AlertViewController.Instance.ButtonClick(0);
+        yield return Until(() => MatchOpen, "the menu");
+        Assert.AreEqual(1, backend.AccountCount);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator UnsupportedClientVersionShowsTheUpdateAlert()
+    {
+        File.WriteAllText(Path.Combine(backend.DataDir, "ServerSettings.json"), "{ \"supportedVersions\": [ \"12\" ] }");
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => AlertShows(LocKey.SPLASH_ERROR_NEED_UPDATE), "the update alert");
+        Assert.AreEqual(1, backend.Logged("NO_SERVER_FOUND") + backend.Logged("not served"));
+        Assert.AreEqual(0, backend.AccountCount);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator FailedGuestRegistrationShowsRetry()
+    {
+        backend.Start();
+        // The accounts folder cannot be written: the registration fails on the server.
+        Directory.Delete(backend.AccountsDir);
+        File.WriteAllText(backend.AccountsDir, "");
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => AlertShows(UserServiceResult.CONNECTION_FAILED.GetLocKey()), "the registration's retry alert");
+        Assert.AreEqual(LocKey.RETRY.ToString(), AlertButtonKey(0));
+
+        File.Delete(backend.AccountsDir);
+        Directory.CreateDirectory(backend.AccountsDir);
+        AlertViewController.Instance.ButtonClick(0);
+        yield return Until(() => MatchOpen, "the menu");
+        Assert.AreEqual(1, backend.AccountCount);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator ExpiredCookieLogsOutAndSignsInAgain()
+    {
+        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=expired");
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+
+        yield return Until(() => MatchOpen, "the menu");
+
+        Assert.AreEqual(1, backend.Logged("locatePlayer -> 401"));
+        Assert.AreEqual(1, backend.AccountCount);
+        StringAssert.StartsWith("session=", PlayerPrefs.GetString("PHANTOM_COOKIE", ""));
+        Assert.AreNotEqual("session=expired", PlayerPrefs.GetString("PHANTOM_COOKIE", ""));
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator DroppedSocketShowsTheReconnectPanelAndReconnects()
+    {
+        SeedReturningAccount();
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+        yield return Until(() => HomeOpen, "the home screen");
+        int initialData = 0;
+        WebSocketEventManager.Instance.OnMessageReceivedEvent.AddListener(message => initialData += message is InitialDataMessage ? 1 : 0);
+
+        // The server goes away: the pings go unanswered (game time runs faster meanwhile).
+        backend.Stop();
+        Time.timeScale = 4f;
+        yield return Until(() => WebSocketEventManager.Instance.reconnectPanel.state == TransitionState.OPEN, "the reconnect panel");
+        StringAssert.IsMatch(@"attempt [1-9]", WebSocketEventManager.Instance.connectAttemptLabel.text);
+
+        backend.Start();
+        yield return Until(() => initialData == 1 && WebSocketEventManager.Instance.reconnectPanel.state == TransitionState.CLOSE, "the reconnection");
+        Time.timeScale = 1f;
+        Assert.IsTrue(HomeOpen);
+        Assert.AreEqual(2, backend.Logged("INITIAL_DATA sent"));
+    }
+
+    private static bool HomeOpen
+    {
+        get
+        {
+            var home = Object.FindObjectOfType<HomeViewController>();
+            return home != null && home.panel.state == TransitionState.OPEN;
+        }
+    }
+
+    private static bool MatchOpen
+    {
+        get { return Object.FindObjectOfType<MenuViewController>() != null && MatchViewController.Instance.panel.state == TransitionState.OPEN; }
+    }
+
+    private static bool AlertShows(LocKey key)
+    {
+        var alert = AlertViewController.Instance;
+        return alert != null && alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == Localization.FixArabic(Localization.LocalizeKey(key));
+    }
+
+    private static string AlertButtonKey(int index)
+    {
+        var label = AlertViewController.Instance.buttonLabels[index].text;
+        return Enum.GetValues(typeof(LocKey)).Cast<LocKey>().First(k => Localization.FixArabic(Localization.LocalizeKey(k)) == label).ToString();
+    }
+
+    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f)
+    {
+        float end = Time.time + seconds;
+        while (!done())
+        {
+            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// An account that finished the tutorial in an earlier run, and the device's cookie of its session.
+    /// </summary>
+    private void SeedReturningAccount()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
+        userInfo["accountInfo"]["userId"] = 1;
+        userInfo["accountInfo"]["alias"] = "Tester";
+        var stats = (JObject)userInfo["statsInfo"];
+        stats.Merge(new JObject
+        {
+            ["level"] = 3, ["levelExperience"] = 60, ["totalExperience"] = 130, ["softCurrency"] = 250, ["hardCurrency"] = 7,
+            ["rewards"] = new JArray(), ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
+        }, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray(ReturningSession), ["createdAt"] = now };
+        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
+        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=" + ReturningSession);
+        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", 3);
+    }
+}
