@@ -88,6 +88,9 @@ namespace UnityEngine
                 {
                     using (HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), url))
                     {
+                        // A connection of its own for each exchange: a kept-alive one that the
+                        // server has closed meanwhile would fail the request.
+                        msg.Headers.ConnectionClose = true;
                         if (body != null)
                         {
                             msg.Content = new ByteArrayContent(body);
