@@ -6,12 +6,9 @@ namespace UnityEngine
 {
     public enum WrapMode
     {
-        Once = 1,
         Loop = 2,
         PingPong = 4,
-        Default = 0,
-        ClampForever = 8,
-        Clamp = 1
+        ClampForever = 8
     }
 
     public struct Keyframe
@@ -59,65 +56,9 @@ namespace UnityEngine
             }
         }
 
-        public Keyframe[] keys
-        {
-            get { return keyList.ToArray(); }
-            set
-            {
-                keyList.Clear();
-                if (value != null)
-                {
-                    keyList.AddRange(value);
-                }
-                Sort();
-            }
-        }
-
-        public int length
-        {
-            get { return keyList.Count; }
-        }
-
-        public Keyframe this[int index]
-        {
-            get { return keyList[index]; }
-        }
-
         private void Sort()
         {
             keyList.Sort((a, b) => a.time.CompareTo(b.time));
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            foreach (Keyframe k in keyList)
-            {
-                if (k.time == key.time)
-                {
-                    return -1;
-                }
-            }
-            keyList.Add(key);
-            Sort();
-            return keyList.IndexOf(key);
-        }
-
-        public void RemoveKey(int index)
-        {
-            keyList.RemoveAt(index);
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            keyList.RemoveAt(index);
-            keyList.Add(key);
-            Sort();
-            return keyList.IndexOf(key);
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
@@ -137,11 +78,6 @@ namespace UnityEngine
                 return new AnimationCurve(new Keyframe(timeStart, valueStart));
             }
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
 
         // No keys gives 0; one key gives its value; outside the keys the curve holds its end values

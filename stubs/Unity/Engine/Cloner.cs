@@ -92,9 +92,6 @@ namespace UnityEngine
         {
             GameObject clone = new GameObject(src.name);
             clone.activeFlag = src.activeFlag;
-            clone.tag = src.tag;
-            clone.layer = src.layer;
-            clone.hideFlags = src.hideFlags;
             map[src] = clone;
             sources.Add(src);
             foreach (Component c in src.components)

@@ -35,41 +35,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return ReferenceEquals(owner, null) ? "Untagged" : owner.tag; }
-            set
-            {
-                if (!ReferenceEquals(owner, null))
-                {
-                    owner.tag = value;
-                }
-            }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T GetComponent<T>()
         {
             return ReferenceEquals(owner, null) ? default(T) : owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return ReferenceEquals(owner, null) ? null : owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return ReferenceEquals(owner, null) ? new T[0] : owner.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -90,11 +58,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return ReferenceEquals(owner, null) ? default(T) : owner.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return ReferenceEquals(owner, null) ? new T[0] : owner.GetComponentsInParent<T>();
         }
     }
 
@@ -134,8 +97,6 @@ namespace UnityEngine
         {
         }
 
-        public bool useGUILayout = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)
@@ -150,71 +111,9 @@ namespace UnityEngine
             return CoroutineRunner.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            System.Reflection.MethodInfo m = LifecycleMethods.FindMethod(GetType(), methodName);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-            return StartCoroutine((IEnumerator)m.Invoke(this, args));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            CoroutineRunner.Stop(this, routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            CoroutineRunner.Stop(this, routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            CoroutineRunner.StopByName(this, methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            CoroutineRunner.StopAll(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Invoker.Add(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Invoker.Add(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Invoker.Cancel(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Invoker.Cancel(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Invoker.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Invoker.IsInvoking(this, methodName);
         }
 
         public static void print(object message)

@@ -24,10 +24,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     // Runs as a nested enumerator: MoveNext answers keepWaiting, once a frame.
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -48,58 +44,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < until; }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool done;
-        private Action<AsyncOperation> completedHandlers;
-
-        public float priority;
-        public bool allowSceneActivation = true;
 
         public bool isDone
         {
@@ -107,30 +54,6 @@ namespace UnityEngine
             {
                 Poll();
                 return done;
-            }
-        }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove
-            {
-                completedHandlers -= value;
             }
         }
 
@@ -146,12 +69,6 @@ namespace UnityEngine
                 return;
             }
             done = true;
-            Action<AsyncOperation> handlers = completedHandlers;
-            completedHandlers = null;
-            if (handlers != null)
-            {
-                handlers(this);
-            }
         }
 
         internal static AsyncOperation Done()
@@ -165,7 +82,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal List<Coroutine> waiters;
@@ -180,7 +96,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, bool finished)
         {
             this.owner = owner;
-            this.routine = routine;
             done = finished;
             stack.Push(routine);
         }
@@ -201,11 +116,6 @@ namespace UnityEngine
             active.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static bool IsActive(Coroutine co)
-        {
-            return !co.done;
         }
 
         private static void Advance(Coroutine co)
@@ -363,37 +273,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine co)
-        {
-            if (co != null && ReferenceEquals(co.owner, owner))
-            {
-                Finish(co);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in active.ToArray())
-            {
-                if (ReferenceEquals(co.owner, owner) && ReferenceEquals(co.routine, routine))
-                {
-                    Finish(co);
-                }
-            }
-        }
-
-        internal static void StopByName(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine co in active.ToArray())
-            {
-                // Compiler-made iterator classes are named "<Method>d__N".
-                if (ReferenceEquals(co.owner, owner) && co.routine.GetType().Name.StartsWith("<" + methodName + ">"))
-                {
-                    Finish(co);
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in active.ToArray())
@@ -436,11 +315,6 @@ namespace UnityEngine
         internal static void Cancel(MonoBehaviour target, string method)
         {
             entries.RemoveAll(e => ReferenceEquals(e.Target, target) && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return entries.Exists(e => ReferenceEquals(e.Target, target) && (method == null || e.Method == method));
         }
 
         internal static void RunFrame()

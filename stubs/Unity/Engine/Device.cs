@@ -138,6 +138,8 @@ namespace UnityEngine
             string[] args = words.Skip(2).ToArray();
             MethodInfo method = live.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                // Of overloads such as Buy(HardCurrencyIapType) and Buy(KitIapType), the one whose enums name the arguments.
+                .Where(m => m.GetParameters().Take(args.Length).Select((p, i) => !p.ParameterType.IsEnum || args[i].All(char.IsDigit) || Enum.GetNames(p.ParameterType).Contains(args[i], StringComparer.OrdinalIgnoreCase)).All(ok => ok))
                 .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             if (method == null)
             {
@@ -159,20 +161,25 @@ namespace UnityEngine
         private static void Drag(string cardName, string zone)
         {
             GameObject card = GameObject.Find(cardName);
-            GameObject drop = GameObject.Find(zone.ToLowerInvariant() == "upsidedown" ? "cardDropZoneUpsideDown" : "cardDropZoneNormal");
-            if (card == null || drop == null)
+            if (card == null)
             {
-                throw new InvalidOperationException(card == null ? "no card " + cardName : "the drop zone " + zone + " is not shown");
+                throw new InvalidOperationException("no card " + cardName);
             }
             Vector2 from = card.transform.position;
-            Vector2 to = drop.transform.position;
             PointerEventData pointer = new PointerEventData(EventSystem.current) { position = from, pressPosition = from, pointerDrag = card };
             ExecuteEvents.Execute(card, pointer, ExecuteEvents.beginDragHandler);
+            // The drop zones show once the drag has begun (if the card may be played there).
+            GameObject drop = GameObject.Find(zone.ToLowerInvariant() == "upsidedown" ? "cardDropZoneUpsideDown" : "cardDropZoneNormal");
+            Vector2 to = drop == null ? from : (Vector2)drop.transform.position;
             pointer.dragging = true;
             pointer.delta = to - from;
             pointer.position = to;
             ExecuteEvents.Execute(card, pointer, ExecuteEvents.dragHandler);
             ExecuteEvents.Execute(card, pointer, ExecuteEvents.endDragHandler);
+            if (drop == null)
+            {
+                throw new InvalidOperationException("the drop zone " + zone + " is not shown for " + cardName);
+            }
         }
 
         /// <summary>The active object of the type of this name (any loaded assembly).</summary>

@@ -11,9 +11,6 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         internal string sceneName;
         private RectTransform rectTransform;
-        private string tagValue = "Untagged";
-
-        public int layer;
 
         public GameObject() : this("New Game Object")
         {
@@ -49,17 +46,6 @@ namespace UnityEngine
         public GameObject gameObject
         {
             get { return this; }
-        }
-
-        public string tag
-        {
-            get { return tagValue; }
-            set { tagValue = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
         }
 
         public SceneManagement.Scene scene
@@ -164,35 +150,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.isDestroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             CollectOwn(list);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.isDestroyed)
-                {
-                    list.Add(c);
-                }
-            }
             return list.ToArray();
         }
 
@@ -230,11 +191,6 @@ namespace UnityEngine
             List<T> list = new List<T>();
             CollectChildren(list, includeInactive);
             return list.Count > 0 ? list[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -296,36 +252,6 @@ namespace UnityEngine
                 t = t.parentTransform;
             }
             return true;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in EngineLoop.LiveGameObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.LiveGameObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
     }
 }

@@ -81,11 +81,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -101,21 +96,6 @@ namespace UnityEngine
         {
             return (T)BlankAssets.Get(path, typeof(T));
         }
-
-        public static Object Load(string path)
-        {
-            return BlankAssets.Get(path, typeof(Object));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            return BlankAssets.Get(path, systemTypeInstance);
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            return AsyncOperation.Done();
-        }
     }
 
     // A stand-in bundle holds one sprite atlas named after the bundle's file.
@@ -130,21 +110,9 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary)
-        {
-            AssetBundle bundle = new AssetBundle();
-            bundle.name = "memory";
-            return bundle;
-        }
-
         public string[] GetAllAssetNames()
         {
             return unloaded ? new string[0] : new[] { "assets/" + name.ToLowerInvariant() + ".spriteatlas" };
-        }
-
-        public bool Contains(string assetName)
-        {
-            return Array.IndexOf(GetAllAssetNames(), assetName.ToLowerInvariant()) >= 0;
         }
 
         public Object LoadAsset(string assetName)
@@ -154,16 +122,6 @@ namespace UnityEngine
                 return null;
             }
             return BlankAssets.Get(assetName, assetName.EndsWith(".spriteatlas", StringComparison.OrdinalIgnoreCase) ? typeof(U2D.SpriteAtlas) : typeof(Object));
-        }
-
-        public T LoadAsset<T>(string assetName) where T : Object
-        {
-            return unloaded ? null : (T)BlankAssets.Get(assetName, typeof(T));
-        }
-
-        public Object LoadAsset(string assetName, Type type)
-        {
-            return unloaded ? null : BlankAssets.Get(assetName, type);
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -179,21 +137,6 @@ namespace UnityEngine.U2D
     {
         private readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 
-        public string tag
-        {
-            get { return name; }
-        }
-
-        public int spriteCount
-        {
-            get { return sprites.Count; }
-        }
-
-        public bool CanBindTo(Sprite sprite)
-        {
-            return true;
-        }
-
         // A blank sprite under the asked name (the same one for the same name).
         public Sprite GetSprite(string name)
         {
@@ -205,25 +148,10 @@ namespace UnityEngine.U2D
             }
             return s;
         }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            int i = 0;
-            foreach (Sprite s in this.sprites.Values)
-            {
-                if (i >= sprites.Length)
-                {
-                    break;
-                }
-                sprites[i++] = s;
-            }
-            return i;
-        }
     }
 
     public static class SpriteAtlasManager
     {
         public static event System.Action<string, System.Action<SpriteAtlas>> atlasRequested;
-        public static event System.Action<SpriteAtlas> atlasRegistered;
     }
 }

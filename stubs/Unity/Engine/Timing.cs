@@ -43,13 +43,6 @@ namespace MEC
             get { return Timing.IsRunning(this); }
         }
 
-        public string Tag
-        {
-            get { return Timing.TagOf(this); }
-        }
-
-        public static bool operator ==(CoroutineHandle a, CoroutineHandle b) { return a.id == b.id; }
-        public static bool operator !=(CoroutineHandle a, CoroutineHandle b) { return a.id != b.id; }
         public bool Equals(CoroutineHandle other) { return id == other.id; }
         public override bool Equals(object obj) { return obj is CoroutineHandle h && h.id == id; }
         public override int GetHashCode() { return id; }
@@ -91,16 +84,6 @@ namespace MEC
             get { return Time.time; }
         }
 
-        public static float DeltaTime
-        {
-            get { return Time.deltaTime; }
-        }
-
-        public static CoroutineHandle CurrentCoroutine
-        {
-            get { return current == null ? default(CoroutineHandle) : new CoroutineHandle(current.Id); }
-        }
-
         // ---- running ----
 
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
@@ -116,11 +99,6 @@ namespace MEC
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, Segment segment)
         {
             return Start(coroutine, segment, null);
-        }
-
-        public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, Segment segment, string tag)
-        {
-            return Start(coroutine, segment, tag);
         }
 
         private static CoroutineHandle Start(IEnumerator<float> coroutine, Segment segment, string tag)
@@ -272,71 +250,12 @@ namespace MEC
             return float.NaN;
         }
 
-        public static float WaitUntilDone(CoroutineHandle otherCoroutine, bool warnOnIssue)
-        {
-            return WaitUntilDone(otherCoroutine);
-        }
-
-        public static float WaitUntilDone(IEnumerator<float> newCoroutine)
-        {
-            return WaitUntilDone(RunCoroutine(newCoroutine, current == null ? Segment.Update : current.Segment));
-        }
-
-        public static float WaitUntilDone(IEnumerator<float> newCoroutine, string tag)
-        {
-            return WaitUntilDone(RunCoroutine(newCoroutine, current == null ? Segment.Update : current.Segment, tag));
-        }
-
-        public static float WaitUntilDone(AsyncOperation operation)
-        {
-            return WaitUntilDone(RunCoroutine(Poll(() => operation.isDone)));
-        }
-
-        public static float WaitUntilDone(CustomYieldInstruction operation)
-        {
-            return WaitUntilDone(RunCoroutine(Poll(() => !operation.keepWaiting)));
-        }
-
-        public static float WaitUntilTrue(Func<bool> evaluatorFunc)
-        {
-            return WaitUntilDone(RunCoroutine(Poll(evaluatorFunc)));
-        }
-
-        public static float WaitUntilFalse(Func<bool> evaluatorFunc)
-        {
-            return WaitUntilDone(RunCoroutine(Poll(() => !evaluatorFunc())));
-        }
-
-        private static IEnumerator<float> Poll(Func<bool> done)
-        {
-            while (!done())
-            {
-                yield return WaitForOneFrame;
-            }
-        }
-
         // ---- control ----
 
         public static bool IsRunning(CoroutineHandle handle)
         {
             Routine r;
             return handle.IsValid && byId.TryGetValue(handle.Id, out r) && !r.Killed;
-        }
-
-        internal static string TagOf(CoroutineHandle handle)
-        {
-            Routine r;
-            return handle.IsValid && byId.TryGetValue(handle.Id, out r) ? r.Tag : null;
-        }
-
-        public static int KillCoroutines()
-        {
-            int n = routines.Count;
-            foreach (Routine r in routines.ToArray())
-            {
-                Remove(r);
-            }
-            return n;
         }
 
         public static int KillCoroutines(CoroutineHandle handle)
@@ -364,35 +283,9 @@ namespace MEC
             return n;
         }
 
-        public static int PauseCoroutines(CoroutineHandle handle)
-        {
-            return SetPaused(handle, true);
-        }
-
-        public static int ResumeCoroutines(CoroutineHandle handle)
-        {
-            return SetPaused(handle, false);
-        }
-
-        private static int SetPaused(CoroutineHandle handle, bool paused)
-        {
-            Routine r;
-            if (!handle.IsValid || !byId.TryGetValue(handle.Id, out r))
-            {
-                return 0;
-            }
-            r.Paused = paused;
-            return 1;
-        }
-
         public static CoroutineHandle CallDelayed(float delay, Action action)
         {
             return action == null ? default(CoroutineHandle) : RunCoroutine(Delayed(delay, action));
-        }
-
-        public static CoroutineHandle CallDelayed(float delay, Action action, Segment segment)
-        {
-            return action == null ? default(CoroutineHandle) : RunCoroutine(Delayed(delay, action), segment);
         }
 
         private static IEnumerator<float> Delayed(float delay, Action action)

@@ -114,49 +114,6 @@ namespace UnityEngine
             return b == 0f ? a : a / b;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in new List<Transform>(children))
-            {
-                c.SetParent(null, true);
-            }
-        }
-
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform found = null;
-                foreach (Transform c in t.children)
-                {
-                    if (c.gameObject.name == part)
-                    {
-                        found = c;
-                        break;
-                    }
-                }
-                if (ReferenceEquals(found, null))
-                {
-                    return null;
-                }
-                t = found;
-            }
-            return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; !ReferenceEquals(t, null); t = t.parentTransform)
-            {
-                if (ReferenceEquals(t, p))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public int GetSiblingIndex()
         {
             return ReferenceEquals(parentTransform, null) ? 0 : parentTransform.children.IndexOf(this);
@@ -177,11 +134,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public IEnumerator GetEnumerator()
@@ -239,33 +191,12 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get
             {
                 return ReferenceEquals(parentTransform, null) ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
             }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -279,26 +210,6 @@ namespace UnityEngine
             Vector3 inParent = ReferenceEquals(parentTransform, null) ? p : parentTransform.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(localRot) * (inParent - localPos);
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position = position + translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            localRot = localRot * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
         }
     }
 
@@ -329,46 +240,10 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
         public Vector2 sizeDelta
         {
             get { return sizeDeltaValue; }
             set { sizeDeltaValue = value; }
-        }
-
-        public Vector2 offsetMin
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector2(a.x - sizeDeltaValue.x * pivot.x, a.y - sizeDeltaValue.y * pivot.y);
-            }
-            set
-            {
-                Vector2 max = offsetMax;
-                sizeDeltaValue = max - value;
-                anchoredPosition = new Vector2(value.x + sizeDeltaValue.x * pivot.x, value.y + sizeDeltaValue.y * pivot.y);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector2(a.x + sizeDeltaValue.x * (1f - pivot.x), a.y + sizeDeltaValue.y * (1f - pivot.y));
-            }
-            set
-            {
-                Vector2 min = offsetMin;
-                sizeDeltaValue = value - min;
-                anchoredPosition = new Vector2(min.x + sizeDeltaValue.x * pivot.x, min.y + sizeDeltaValue.y * pivot.y);
-            }
         }
 
         public Rect rect
@@ -377,35 +252,6 @@ namespace UnityEngine
             {
                 return new Rect(-pivot.x * sizeDeltaValue.x, -pivot.y * sizeDeltaValue.y, sizeDeltaValue.x, sizeDeltaValue.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 s = sizeDeltaValue;
-            if (axis == Axis.Horizontal)
-            {
-                s.x = size;
-            }
-            else
-            {
-                s.y = size;
-            }
-            sizeDeltaValue = s;
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
         }
     }
 

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
@@ -38,12 +37,6 @@ namespace UnityEngine.UI
             set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
         }
 
-        public float verticalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.y; }
-            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        }
-
         public void StopMovement()
         {
             velocity = Vector2.zero;
@@ -52,13 +45,8 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout;
-        public float minWidth = -1;
-        public float minHeight = -1;
         public float preferredWidth = -1;
         public float preferredHeight = -1;
-        public float flexibleWidth = -1;
-        public float flexibleHeight = -1;
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -67,16 +55,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint
-        {
-            Flexible,
-            FixedColumnCount,
-            FixedRowCount
-        }
-
         public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
-        public Constraint constraint;
         public int constraintCount = 2;
     }
 }

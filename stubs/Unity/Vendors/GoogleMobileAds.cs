@@ -1,8 +1,7 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api), old RewardBasedVideoAd API. The
 // rewarded video loads on a later frame; when shown it opens, starts, rewards and closes, one
-// frame after another. Interstitials (never requested by the game) load and show nothing.
+// frame after another. Interstitials (never requested by the game) never load and show nothing.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityStandIn;
 
@@ -18,26 +17,15 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        private AdRequest(List<string> testDevices)
+        private AdRequest()
         {
-            TestDevices = testDevices;
         }
-
-        public List<string> TestDevices { get; private set; }
 
         public class Builder
         {
-            private readonly List<string> testDevices = new List<string>();
-
-            public Builder AddTestDevice(string deviceId)
-            {
-                testDevices.Add(deviceId);
-                return this;
-            }
-
             public AdRequest Build()
             {
-                return new AdRequest(new List<string>(testDevices));
+                return new AdRequest();
             }
         }
     }
@@ -85,13 +73,26 @@ namespace GoogleMobileAds.Api
             Deferred.Run(() =>
             {
                 loaded = true;
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
+                Raise(OnAdLoaded, EventArgs.Empty);
             });
         }
 
         public bool IsLoaded()
         {
             return loaded;
+        }
+
+        // The SDK lives as long as the process; handlers of providers that a test run's engine
+        // reset destroyed since are left out (a game's one provider lives as long as the game).
+        private void Raise<T>(EventHandler<T> handlers, T args)
+        {
+            foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
+            {
+                if (!(handler.Target is UnityEngine.Object target) || target != null)
+                {
+                    handler(this, args);
+                }
+            }
         }
 
         public void Show()
@@ -104,14 +105,14 @@ namespace GoogleMobileAds.Api
             Debug.Log("[MobileAds stand-in] showing a rewarded video");
             Deferred.Run(() =>
             {
-                OnAdOpening?.Invoke(this, EventArgs.Empty);
-                OnAdStarted?.Invoke(this, EventArgs.Empty);
+                Raise(OnAdOpening, EventArgs.Empty);
+                Raise(OnAdStarted, EventArgs.Empty);
             }, 1);
             Deferred.Run(() =>
             {
-                OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+                Raise(OnAdRewarded, new Reward { Type = "coins", Amount = 1 });
             }, 2);
-            Deferred.Run(() => OnAdClosed?.Invoke(this, EventArgs.Empty), 3);
+            Deferred.Run(() => Raise(OnAdClosed, EventArgs.Empty), 3);
         }
     }
 
@@ -123,11 +124,6 @@ namespace GoogleMobileAds.Api
         public InterstitialAd(string adUnitId)
         {
             this.adUnitId = adUnitId;
-        }
-
-        public void LoadAd(AdRequest request)
-        {
-            Deferred.Run(() => loaded = true);
         }
 
         public bool IsLoaded()

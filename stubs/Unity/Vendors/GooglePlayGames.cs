@@ -30,11 +30,6 @@ namespace GooglePlayGames
             return instance;
         }
 
-        public void Authenticate(Action<bool> callback)
-        {
-            Authenticate(callback, false);
-        }
-
         public void Authenticate(Action<bool> callback, bool silent)
         {
             Debug.Log("[PlayGamesPlatform stand-in] sign-in" + (silent ? " (silent)" : "") + ": not signed in");
@@ -42,11 +37,6 @@ namespace GooglePlayGames
             {
                 Deferred.Run(() => callback(false));
             }
-        }
-
-        public bool IsAuthenticated()
-        {
-            return false;
         }
 
         public string GetUserId()

@@ -1,5 +1,5 @@
 // Stand-in for Odin Inspector (Sirenix.OdinInspector, Sirenix.Serialization, Sirenix.Utilities).
-// The game imports the namespaces; the attributes are inspector-only and do nothing. No type here
+// The code imports the namespaces only; one type in each is here to make it exist. No type here
 // may share a name with a UnityEngine.UI type (e.g. Button), as files import both.
 using System;
 
@@ -8,19 +8,6 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class ShowInInspectorAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class ReadOnlyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class ButtonAttribute : Attribute
-    {
-        public ButtonAttribute(string name = null)
-        {
-        }
     }
 }
 

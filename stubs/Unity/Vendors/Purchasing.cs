@@ -11,9 +11,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
@@ -24,39 +22,24 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
         ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        UserCancelled
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public interface IPurchasingModule
     {
     }
 
-    public interface IStoreExtension
-    {
-    }
-
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
     }
 
     public interface IStoreListener
     {
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
@@ -66,7 +49,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -121,16 +103,10 @@ namespace UnityEngine.Purchasing
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
-        public bool enabled
-        {
-            get { return true; }
-        }
 
         public override bool Equals(object obj)
         {
@@ -144,43 +120,18 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public class ProductMetadata
-    {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
-        }
-
-        public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
-        public string isoCurrencyCode { get; private set; }
-        public decimal localizedPrice { get; private set; }
-    }
-
     public class Product
     {
-        internal Product(ProductDefinition definition, ProductMetadata metadata)
+        internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            this.metadata = metadata;
             availableToPurchase = true;
         }
 
         public ProductDefinition definition { get; private set; }
-        public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase { get; internal set; }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 
     public class ProductCollection
@@ -190,11 +141,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(List<Product> products)
         {
             this.products = products;
-        }
-
-        public Product[] all
-        {
-            get { return products.ToArray(); }
         }
 
         public Product WithID(string id)
@@ -227,11 +173,6 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
-        }
-
         // The stand-in store is Google Play, so the product's store id is its Google Play id.
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
@@ -249,8 +190,7 @@ namespace UnityEngine.Purchasing
             List<Product> products = new List<Product>();
             foreach (ProductDefinition definition in builder.products)
             {
-                ProductMetadata metadata = new ProductMetadata("$0.99", definition.id, definition.id, "USD", 0.99m);
-                products.Add(new Product(definition, metadata));
+                products.Add(new Product(definition));
             }
             StandInStore store = new StandInStore(listener, products);
             Debug.Log("[UnityPurchasing stand-in] initializing with " + products.Count + " products");
@@ -275,11 +215,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get; private set; }
-
-        public void InitiatePurchase(string productId)
-        {
-            InitiatePurchase(products.WithID(productId));
-        }
 
         public void InitiatePurchase(Product product)
         {
@@ -318,11 +253,6 @@ namespace UnityEngine.Purchasing
             {
                 Debug.Log("[UnityPurchasing stand-in] confirmed " + product.definition.id + ", " + product.transactionID);
             }
-        }
-
-        public T GetExtension<T>() where T : IStoreExtension
-        {
-            return default(T);
         }
 
         // A Unity IAP receipt as Google Play gives it: Store, TransactionID and a Payload holding

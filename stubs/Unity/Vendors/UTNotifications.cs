@@ -12,8 +12,6 @@ namespace UTNotifications
         public class ScheduledNotification
         {
             public int id;
-            public string title;
-            public string text;
             public DateTime triggerTimeUtc;
         }
 
@@ -28,8 +26,6 @@ namespace UTNotifications
             get { return instance; }
         }
 
-        public bool Initialized { get; private set; }
-
         public IList<ScheduledNotification> Scheduled
         {
             get { return scheduled.AsReadOnly(); }
@@ -39,7 +35,6 @@ namespace UTNotifications
         {
             nextId = startId;
             incrementalIds = incrementalId;
-            Initialized = true;
             Debug.Log("[UTNotifications stand-in] initialized");
             return true;
         }
@@ -63,8 +58,6 @@ namespace UTNotifications
             scheduled.Add(new ScheduledNotification
             {
                 id = id,
-                title = title,
-                text = text,
                 triggerTimeUtc = DateTime.UtcNow.AddSeconds(triggerInSeconds)
             });
             Debug.Log("[UTNotifications stand-in] #" + id + " in " + triggerInSeconds + " s: " + title + " / " + text);
