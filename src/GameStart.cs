@@ -9,6 +9,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -102,13 +103,16 @@ public static class GameStart
         pack.trophyCardRewardTemplate = Template(pack, "trophyCardRewardTemplate", typeof(RewardTrophyCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
         pack.commonCardRewardTemplate = Template(pack, "commonCardRewardTemplate", typeof(RewardCommonCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
         pack.specialCardRewardTemplate = Template(pack, "specialCardRewardTemplate", typeof(RewardSpecialCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
+        AddPackLayout(pack);
         foreach (CardType card in Singleton<InformationController>.Instance.GameData.CardDatas.Keys)
         {
             var item = Add<CommonCardItem>(LayoutParent(menu.cardsViewController).gameObject, card.ToString());
             item.cardType = card;
             Add<UnityEngine.UI.Button>(item.gameObject, "button");
         }
+        AddCardsLayout(menu.cardsViewController);
         FillLayout(root);
+        AddMenuTutorialLayout(menu);
 
         // The arenas of the home screen's carousel.
         var arenas = menu.homeViewController.arenaScrollRectSnap;
@@ -122,6 +126,93 @@ public static class GameStart
         }
 
         root.SetActive(true);
+    }
+
+    /// <summary>
+    /// The card info's upgrade button (greyed through its image) and the special cards deck on the
+    /// Cards screen, a slot per card the deck holds.
+    /// </summary>
+    static void AddCardsLayout(CardsViewController cards)
+    {
+        var info = cards.menuViewController.cardInfoViewController;
+        info.upgradeButton = (UnityEngine.UI.Button)Add(LayoutParent(info).gameObject, "upgradeButton", typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image));
+        var deck = Add<SpecialDeckItem>(LayoutParent(cards).gameObject, "specialDeck");
+        deck.slotLabels = new TMPro.TextMeshProUGUI[4];
+        for (int i = 0; i < deck.slotLabels.Length; i++)
+        {
+            deck.slotLabels[i] = Add<TMPro.TextMeshProUGUI>(deck.gameObject, "slot" + i);
+        }
+    }
+
+    /// <summary>
+    /// The reward screen's books (hidden templates that OpenPanel clones, each with its cover) and
+    /// the hand that shows the swipe over them.
+    /// </summary>
+    static void AddPackLayout(PackRewardViewController pack)
+    {
+        pack.platinumBookTemplate = Template(pack, "platinumBookTemplate", typeof(Book)).GetComponent<Book>();
+        pack.goldBookTemplate = Template(pack, "goldBookTemplate", typeof(Book)).GetComponent<Book>();
+        pack.silverBookTemplate = Template(pack, "silverBookTemplate", typeof(Book)).GetComponent<Book>();
+        pack.hand = Add<AnimationController>(LayoutParent(pack).gameObject, "hand").gameObject;
+    }
+
+    /// <summary>
+    /// What the menu tutorial looks up: its upgrade button is the card info's; the card info panel's
+    /// second child is the window with the card (the first, a backdrop, closes the panel); the Cards
+    /// screen's second Toggle is the special cards tab. Each tutorial panel closes with its button.
+    /// </summary>
+    static void AddMenuTutorialLayout(MenuViewController menu)
+    {
+        var info = menu.cardInfoViewController;
+        var tutorial = menu.menuTutorialViewController;
+        tutorial.upgradeCardButton = info.upgradeButton;
+        info.upgradeButton.onClick.AddListener(info.ButtonClick_Upgrade);
+        var window = Add<RectTransform>(info.panel.gameObject, "window").transform;
+        foreach (Transform child in info.panel.transform.Cast<Transform>().ToList())
+        {
+            if (child != window)
+            {
+                child.SetParent(window, false);
+            }
+        }
+        var backdrop = Add<UnityEngine.UI.Button>(info.panel.gameObject, "backdrop");
+        backdrop.onClick.AddListener(info.Close);
+        backdrop.transform.SetSiblingIndex(0);
+
+        var cardsPanel = LayoutParent(menu.cardsViewController).gameObject;
+        var tabs = cardsPanel.AddComponent<UnityEngine.UI.ToggleGroup>();
+        foreach (string name in new[] { "specialCardsTab", "commonCardsTab" })
+        {
+            var tab = Add<UnityEngine.UI.Toggle>(cardsPanel, name);
+            tab.group = tabs;
+            tab.SetIsOnWithoutNotify(name == "commonCardsTab");
+            tab.transform.SetSiblingIndex(0);
+        }
+
+        foreach (var panel in new[] { tutorial.packPanel, tutorial.commonCardPanel, tutorial.specialCardsPanel, tutorial.specialCardsClickPanel, tutorial.shopPanel, tutorial.letsWinPanel })
+        {
+            var button = Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton");
+            button.onClick.AddListener(panel.Close);
+            button.onClick.AddListener(tutorial.ButtonClick_PanelClose);
+        }
+    }
+
+    /// <summary>
+    /// The tutorial match's panels: each closes with its button; the half-time panel holds its label
+    /// and the keep playing and skip buttons.
+    /// </summary>
+    static void AddTutorialLayout(TutorialViewController tutorial)
+    {
+        foreach (var panel in new[] { tutorial.welcomePanel, tutorial.flowPanel, tutorial.shootPanel, tutorial.recoverPanel, tutorial.upsideDownPanel })
+        {
+            Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton").onClick.AddListener(panel.Close);
+        }
+        var halfTime = tutorial.halfTimePanel.transform;
+        tutorial.halfTimeLabel.transform.SetParent(halfTime, false);
+        Add<UnityEngine.UI.Button>(halfTime.gameObject, "keepPlayingButton").onClick.AddListener(tutorial.ButtonClick_KeepPlaying);
+        var skip = Add<UnityEngine.UI.Button>(halfTime.gameObject, "skipButton");
+        skip.onClick.AddListener(tutorial.ButtonClick_Skip);
+        tutorial.skipButtonLabel.transform.SetParent(skip.transform, false);
     }
 
     /// <summary>
@@ -160,7 +251,7 @@ public static class GameStart
         WebSocketEventManager.Instance.OnMessageReceivedEvent.Invoke(Message.ParseMessage(JsonConvert.SerializeObject(message)));
     }
 
-    static void AddSingletons(GameObject root)
+    public static void AddSingletons(GameObject root)
     {
         root.AddComponent<DontDestroyOnLoad>();
         Add<InformationController>(root, "InformationController");
@@ -184,7 +275,7 @@ public static class GameStart
         }
     }
 
-    static MatchViewController AddMatchView(GameObject parent, MenuViewController menu)
+    public static MatchViewController AddMatchView(GameObject parent, MenuViewController menu)
     {
         var match = Add<MatchViewController>(parent, "MatchViewController");
         match.menuViewController = menu;
@@ -215,6 +306,7 @@ public static class GameStart
         headline.headlineLetter.gameObject.SetActive(false);
 
         FillLayout(match.gameObject);
+        AddTutorialLayout(match.tutorialViewController);
         // The two drop zones side by side: a card dropped on one is not on the other.
         match.cardDropZoneNormal.transform.localPosition = new Vector3(-150f, 0f, 0f);
         match.cardDropZoneUpsideDown.transform.localPosition = new Vector3(150f, 0f, 0f);
@@ -296,7 +388,7 @@ public static class GameStart
     /// after the field, with the component the field asks for, and fills those in turn. Panels
     /// (TransitionObservers) start closed. Controllers are set by the scene code, not here.
     /// </summary>
-    static void FillLayout(GameObject root)
+    public static void FillLayout(GameObject root)
     {
         foreach (var component in root.GetComponentsInChildren<MonoBehaviour>(true))
         {

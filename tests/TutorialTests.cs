@@ -1,0 +1,289 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.TestTools;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The tutorial match against "Sr. Bot" (first start and replay from Settings) and the menu
+/// tutorial after it, from the real start against the stand-in backend. The user's moves go through
+/// the scene's buttons and drags of hand cards onto the drop zones.
+/// </summary>
+public class TutorialTests
+{
+    private const int MaxFrames = 60 * 60 * 3;
+    private BackendProcess backend;
+
+    [SetUp]
+    public void SetUp()
+    {
+        backend = new BackendProcess();
+        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+    }
+
+    [TearDown]
+    public void TearDown()
+    {
+        backend.Dispose();
+        Environment.SetEnvironmentVariable("BALANCER_URL", null);
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator NewAccountPlaysTheTutorialMatchOnPastHalfTimeToItsWin()
+    {
+        yield return StartGame();
+        yield return FirstHalf(LocKey.TUTORIAL_GREAT);
+        var match = MatchViewController.Instance.Match;
+
+        Click(Tutorial.halfTimePanel, "keepPlayingButton");
+        yield return Until(() => EndScreen.winPanel.state == TransitionState.OPEN, "the end screen", 300f, PlayOwnTurn);
+
+        Assert.IsTrue(match.players.Any(p => p.NeedsCommonRefill()), "the hands were played out");
+        Assert.AreEqual(match.GetLocalPlayer().userId, match.winnerId);
+        Assert.AreEqual(TutorialStep.OPEN_PACK, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+        yield return ExpectXpGained(Singleton<InformationController>.Instance.GameData.GetUserExperienceRequirementToPass(1));
+        Assert.IsTrue(EndScreen.backToMenuButtonGo.activeSelf);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator SkipAtHalfTimeEndsWithTheWinAndTheMenuTutorialFollows()
+    {
+        yield return StartGame();
+        yield return FirstHalf(LocKey.TUTORIAL_GREAT);
+
+        Click(Tutorial.halfTimePanel, "skipButton");
+        yield return Until(() => EndScreen.winPanel.state == TransitionState.OPEN, "the end screen");
+        Assert.AreEqual(TutorialStep.OPEN_PACK, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+
+        EndScreen.GoToMenu();
+        yield return Until(() => Menu.menuTutorialViewController.packPanel.state == TransitionState.OPEN, "the menu tutorial's pack");
+        Assert.AreEqual(TransitionState.OPEN, Menu.packRewardViewController.panel.state);
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator MenuTutorialOpensThePackLevelsUpACardAndFinishes()
+    {
+        PlayerPrefs.SetInt(UserInfo.TUTORIAL_STEP, (int)TutorialStep.OPEN_PACK);
+        yield return StartGame(false);
+        var tutorial = Menu.menuTutorialViewController;
+        var userInfo = Singleton<InformationController>.Instance.UserInfo;
+        yield return Until(() => tutorial.packPanel.state == TransitionState.OPEN, "the pack panel");
+
+        ClosePanel(tutorial.packPanel);
+        Assert.AreEqual(TutorialStep.LEVEL_UP_CARD, userInfo.TutorialStep);
+        yield return Until(() => Object.FindObjectOfType<Book>() != null && Object.FindObjectOfType<Book>().interactable, "the pack's book");
+        Object.FindObjectOfType<Book>().Flip();
+        yield return Until(() => tutorial.commonCardPanel.state == TransitionState.OPEN, "the common card panel", 60f, Menu.packRewardViewController.ButtonClick_Skip);
+        Assert.IsFalse(userInfo.statsInfo.rewards.Contains(PackType.TUTORIAL));
+        Assert.AreEqual(TransitionState.OPEN, Menu.cardsViewController.panel.state);
+
+        ClosePanel(tutorial.commonCardPanel);
+        var cell = Menu.cardsViewController.panel.GetComponentsInChildren<CommonCardItem>().First(c => c.updateContainer.activeSelf);
+        Assert.IsNotNull(cell.GetComponent<Canvas>(), "the upgradable card is brought forward");
+        Click(cell, "button");
+        yield return Until(() => Menu.cardInfoViewController.panel.state == TransitionState.OPEN, "the card info");
+        var info = Menu.cardInfoViewController;
+        CollectionAssert.AreEqual(new[] { info.upgradeButton }, info.panel.GetComponentsInChildren<Button>(true).Where(b => b.interactable));
+
+        Click(info, "upgradeButton");
+        Assert.AreEqual(TutorialStep.FINISHING_ANIMATIONS, userInfo.TutorialStep);
+        yield return Until(() => info.panel.GetComponentsInChildren<Button>(true).All(b => b.interactable) && StoredCardLevel(cell.cardType) == 2, "the upgrade");
+        Assert.AreEqual(2, userInfo.cardInfos[cell.cardType].level);
+        Click(info, "backdrop");
+        yield return Until(() => tutorial.specialCardsPanel.state == TransitionState.OPEN, "the special card panel");
+        Assert.IsTrue(Menu.cardsViewController.panel.GetComponentsInChildren<Toggle>(true)[1].isOn, "the special cards tab");
+
+        ClosePanel(tutorial.specialCardsPanel);
+        yield return Until(() => tutorial.specialCardsClickPanel.state == TransitionState.OPEN, "the special cards click panel");
+        ClosePanel(tutorial.specialCardsClickPanel);
+        var tabs = Menu.footerViewController.toggleContainer.GetComponentsInChildren<Toggle>();
+        CollectionAssert.AreEqual(new[] { true, false, false }, tabs.Select(t => t.interactable));
+        Click(tutorial.homeToggle, null);
+        yield return Until(() => tutorial.shopPanel.state == TransitionState.OPEN, "the shop panel");
+        ClosePanel(tutorial.shopPanel);
+        yield return Until(() => tutorial.letsWinPanel.state == TransitionState.OPEN, "the let's win panel");
+        ClosePanel(tutorial.letsWinPanel);
+
+        Assert.AreEqual(TutorialStep.FINISHED, userInfo.TutorialStep);
+        // Home runs its checks again: a new account's first arena is announced.
+        yield return Until(() => Menu.arenaNotificationViewController.panel.state == TransitionState.OPEN, "the home screen's arena notice");
+        Assert.IsTrue(tabs.All(t => t.interactable));
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator TutorialPackRefusedByTheServerShowsTheErrorAndKeepsThePack()
+    {
+        PlayerPrefs.SetInt(UserInfo.TUTORIAL_STEP, (int)TutorialStep.OPEN_PACK);
+        yield return StartGame(false);
+        yield return Until(() => Menu.menuTutorialViewController.packPanel.state == TransitionState.OPEN, "the pack panel");
+        // The account cannot be stored: the server takes the opening back and answers an error.
+        Directory.Delete(backend.AccountsDir, true);
+        File.WriteAllText(backend.AccountsDir, "");
+
+        ClosePanel(Menu.menuTutorialViewController.packPanel);
+        string error = Localization.FixArabic(Localization.LocalizeKey(LocKey.LEVEL_UP_CONSUME_ERROR));
+        yield return Until(() => AlertViewController.Instance.panel.state == TransitionState.OPEN && AlertViewController.Instance.messageLabel.text == error, "the error");
+        Assert.AreNotEqual(TransitionState.OPEN, Menu.packRewardViewController.panel.state);
+        CollectionAssert.AreEqual(new[] { PackType.TUTORIAL }, Singleton<InformationController>.Instance.UserInfo.statsInfo.rewards);
+        Assert.AreEqual(1, backend.Logged("ERROR WS user 1 CONSUME_PACK"));
+    }
+
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator ReplayFromSettingsLeavesTheStoredStep()
+    {
+        SeedPlayedAccount();
+        yield return StartGame(false);
+        yield return Until(() => Menu.homeViewController.panel.state == TransitionState.OPEN, "the home screen");
+        Menu.homeViewController.ButtonClick_Settings();
+        Menu.settingsViewController.OnClick_ReplayTutorial();
+        yield return FirstHalf(LocKey.TUTORIAL_REPLAY_GREAT);
+
+        Click(Tutorial.halfTimePanel, "skipButton");
+        yield return Until(() => EndScreen.winPanel.state == TransitionState.OPEN, "the end screen");
+        yield return ExpectXpGained(0);
+        Assert.AreEqual("3", EndScreen.winLevelBar.levelLabel.text);
+        Assert.IsFalse(PlayerPrefs.HasKey(UserInfo.TUTORIAL_STEP));
+        Assert.AreEqual(TutorialStep.FINISHED, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+
+        EndScreen.GoToMenu();
+        yield return Until(() => Menu.homeViewController.panel.state == TransitionState.OPEN, "the home screen");
+        Assert.AreEqual(TransitionState.CLOSE, Menu.menuTutorialViewController.packPanel.state);
+    }
+
+    private static MenuViewController Menu => Object.FindObjectOfType<MenuViewController>();
+    private static TutorialViewController Tutorial => MatchViewController.Instance.tutorialViewController;
+    private static EndGameViewController EndScreen => MatchViewController.Instance.endGameViewController;
+
+    /// <summary>Starts the game; a new account's first start opens the tutorial match against Sr. Bot.</summary>
+    private IEnumerator StartGame(bool tutorialMatch = true)
+    {
+        backend.Start();
+        SceneManager.LoadScene("Splash");
+        yield return Until(() => Menu != null && (!tutorialMatch || MatchViewController.Instance.panel.state == TransitionState.OPEN), "the menu");
+        if (tutorialMatch)
+        {
+            var match = MatchViewController.Instance.Match;
+            Assert.IsTrue(match.IsTutorial);
+            Assert.AreEqual("Sr. Bot", match.GetEnemyPlayer().alias);
+            Assert.AreSame(match.GetLocalPlayer(), match.StartingPlayer);
+        }
+    }
+
+    /// <summary>
+    /// Plays the first half: the user closes each tutorial panel and drags a usable card on each of
+    /// their turns; the AI answers as scripted, up to the half-time panel.
+    /// </summary>
+    private IEnumerator FirstHalf(LocKey halfTimeText)
+    {
+        Time.timeScale = 8f;
+        var panels = new[] { Tutorial.welcomePanel, Tutorial.flowPanel, Tutorial.shootPanel, Tutorial.recoverPanel, Tutorial.upsideDownPanel };
+        int seen = 0;
+        yield return Until(() => Tutorial.halfTimePanel.state == TransitionState.OPEN, "half time", 120f, () =>
+        {
+            var open = panels.FirstOrDefault(p => p.state == TransitionState.OPEN);
+            if (open != null)
+            {
+                Assert.AreSame(panels[seen], open, "tutorial panels in order");
+                seen++;
+                ClosePanel(open);
+            }
+            PlayOwnTurn();
+        });
+        Assert.AreEqual(panels.Length, seen);
+        Assert.AreEqual(Localization.FixArabic(Localization.LocalizeKey(halfTimeText)), Tutorial.halfTimeLabel.text);
+    }
+
+    /// <summary>On the user's turn, drags the first usable hand card onto a drop zone that takes it.</summary>
+    private static void PlayOwnTurn()
+    {
+        var view = MatchViewController.Instance;
+        var match = view.Match;
+        if (match == null || !match.HasMatchStarted() || match.ended || match.HasActions() || !match.GetActivePlayer().IsLocal())
+        {
+            return;
+        }
+        var usable = match.GetLocalPlayer().commonCards.Where(c => c.CardState == MatchCardState.IN_HAND)
+            .Select(c => view.GetCardItem(c.Id)).Where(item => item.AllowUsage).ToList();
+        var card = usable.FirstOrDefault(item => item.CanBePlayed(CardType.NONE));
+        if (card != null || (usable.Count > 0 && !match.InQuickTimeTurn()))
+        {
+            Drag((card ?? usable[0]).gameObject, card != null ? view.cardDropZoneNormal : view.cardDropZoneUpsideDown);
+            Assert.IsTrue(match.HasActions(), "the drag played the card");
+        }
+    }
+
+    /// <summary>A hand card dragged onto a drop zone through the EventSystem's drag handlers.</summary>
+    private static void Drag(GameObject card, GameObject zone)
+    {
+        var pointer = new PointerEventData(EventSystem.current) { position = card.transform.position, pointerDrag = card };
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.beginDragHandler);
+        pointer.dragging = true;
+        pointer.position = zone.transform.position;
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.dragHandler);
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.endDragHandler);
+    }
+
+    /// <summary>A tap on the child of that name (or the object itself) of a component's object.</summary>
+    private static void Click(Component owner, string child)
+    {
+        var target = child == null ? owner.transform : owner.GetComponentsInChildren<Transform>(true).First(t => t.name == child);
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    private static void ClosePanel(TransitionObserver panel)
+    {
+        Click(panel, "closeButton");
+    }
+
+    private static IEnumerator ExpectXpGained(int xp)
+    {
+        string text = Localization.FixArabic(string.Format(Localization.LocalizeKey(LocKey.EXPERIENCE_GAINED), xp));
+        yield return Until(() => EndScreen.winLevelBar.experienceAmountLabel.text == text, "+" + xp + " XP");
+    }
+
+    private int StoredCardLevel(CardType card)
+    {
+        var account = JObject.Parse(File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json")));
+        return (int)account["userInfo"]["cardInfos"][card.ToString()]["level"];
+    }
+
+    /// <summary>An account past the tutorial (level 3, no pack waiting) and the device's cookie of its session.</summary>
+    private void SeedPlayedAccount()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
+        userInfo["accountInfo"]["userId"] = 1;
+        userInfo["accountInfo"]["alias"] = "Tester";
+        ((JObject)userInfo["statsInfo"]).Merge(new JObject
+        {
+            ["level"] = 3, ["levelExperience"] = 60, ["totalExperience"] = 130, ["rewards"] = new JArray(),
+            ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
+        }, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray("played"), ["createdAt"] = now };
+        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
+        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=played");
+        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", 3);
+    }
+
+    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f, Action each = null)
+    {
+        float end = Time.time + seconds;
+        while (!done())
+        {
+            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
+            each?.Invoke();
+            yield return null;
+        }
+    }
+}
