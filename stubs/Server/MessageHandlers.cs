@@ -96,10 +96,24 @@ namespace StandInServer
 
             lock (accounts.Sync)
             {
+                // A change that cannot be stored is taken back, so that the account stays as stored.
+                string before = Newtonsoft.Json.JsonConvert.SerializeObject(account, AccountStore.Json);
                 Reply reply = handler(account, message, Clock.Now());
                 if (reply.Successful)
                 {
-                    accounts.Save(account);
+                    try
+                    {
+                        accounts.Save(account);
+                    }
+                    catch (Exception)
+                    {
+                        Newtonsoft.Json.JsonConvert.PopulateObject(before, account, new Newtonsoft.Json.JsonSerializerSettings
+                        {
+                            ContractResolver = AccountStore.Json.ContractResolver,
+                            ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace
+                        });
+                        throw;
+                    }
                 }
                 return reply;
             }
@@ -350,13 +364,14 @@ namespace StandInServer
                 return Reply.Invalid("unknown hardCurrencyIapType " + type);
             }
             string receipt = Text(message, "receipt");
-            Reply refused = CheckReceipt(account, receipt);
+            string transaction;
+            Reply refused = CheckReceipt(account, receipt, offer.GooglePlayStoreId, out transaction);
             if (refused != null)
             {
                 return refused;
             }
             account.Stats.HardCurrency += offer.HardCurrencyReward;
-            account.UsedReceipts.Add(receipt);
+            account.UsedReceipts.Add(transaction);
             account.UserInfo.HardCurrencyPurchaseInfoList.Add(new JObject
             {
                 ["hardCurrencyIapType"] = type,
@@ -375,7 +390,8 @@ namespace StandInServer
                 return Reply.Invalid("unknown kitIapType " + type);
             }
             string receipt = Text(message, "receipt");
-            Reply refused = CheckReceipt(account, receipt);
+            string transaction;
+            Reply refused = CheckReceipt(account, receipt, kit.GooglePlayStoreId, out transaction);
             if (refused != null)
             {
                 return refused;
@@ -385,7 +401,7 @@ namespace StandInServer
             stats.HardCurrency += kit.HardCurrency;
             Rewards.AddFanBoostDays(account, kit.DaysOfFanBoost, now);
             stats.Rewards.AddRange(kit.PackRewardTypes ?? new List<string>());
-            account.UsedReceipts.Add(receipt);
+            account.UsedReceipts.Add(transaction);
             account.UserInfo.KitPurchaseInfoList.Add(new JObject
             {
                 ["kitIapType"] = type,
@@ -459,14 +475,34 @@ namespace StandInServer
             return Reply.Ok(new { hardCurrency = account.Stats.HardCurrency, rewards = account.Stats.Rewards }, type);
         }
 
-        /// <summary>The stand-in's receipt check: present, and not used before by this account.</summary>
-        private static Reply CheckReceipt(Account account, string receipt)
+        /// <summary>
+        /// The stand-in's receipt check. A Unity IAP receipt (Store, TransactionID, Payload holding
+        /// Google Play's purchase data as "json") must come from Google Play, be a purchase of the
+        /// product's store id, and its order must not have been used before by this account.
+        /// </summary>
+        private static Reply CheckReceipt(Account account, string receipt, string storeId, out string order)
         {
-            if (string.IsNullOrWhiteSpace(receipt))
+            order = null;
+            JObject unified, purchase;
+            try
             {
-                return Reply.Invalid("empty receipt");
+                unified = JObject.Parse(receipt);
+                purchase = JObject.Parse((string)JObject.Parse((string)unified["Payload"])["json"]);
             }
-            if (account.UsedReceipts.Contains(receipt))
+            catch (Exception)
+            {
+                return Reply.Invalid("unreadable receipt");
+            }
+            order = (string)purchase["orderId"];
+            if ((string)unified["Store"] != "GooglePlay" || string.IsNullOrEmpty(order) || (int?)purchase["purchaseState"] != 0)
+            {
+                return Reply.Invalid("not a Google Play purchase");
+            }
+            if ((string)purchase["productId"] != storeId)
+            {
+                return Reply.Invalid("receipt of " + purchase["productId"] + ", not of " + storeId);
+            }
+            if (account.UsedReceipts.Contains(order))
             {
                 return Reply.Invalid("receipt already used");
             }

@@ -25,13 +25,13 @@ namespace StandInServer
         public List<string> CommonCards { get; private set; }
 
         /// <summary>
-        /// Loads the data files from folder; a ServerSettings.json in the accounts folder (dataDir)
-        /// takes the place of the shipped one.
+        /// Loads the data files from folder; a ServerSettings.json or GameData.json in the accounts
+        /// folder (dataDir) takes the place of the shipped one.
         /// </summary>
         public static ServerData Load(string folder, string dataDir)
         {
             var data = new ServerData();
-            data.GameDataJson = JObject.Parse(Read(folder, "GameData.json"));
+            data.GameDataJson = JObject.Parse(Read(File.Exists(Path.Combine(dataDir, "GameData.json")) ? dataDir : folder, "GameData.json"));
             data.Game = data.GameDataJson.ToObject<GameConfig>();
             data.NewAccount = JObject.Parse(Read(folder, "NewAccount.json"));
             data.Packs = JsonConvert.DeserializeObject<PackTables>(Read(folder, "Packs.json"));
@@ -149,6 +149,7 @@ namespace StandInServer
     public sealed class HardIapConfig
     {
         [JsonProperty("hardCurrencyReward")] public int HardCurrencyReward { get; set; }
+        [JsonProperty("googlePlayStoreId")] public string GooglePlayStoreId { get; set; }
     }
 
     public sealed class KitConfig
@@ -157,6 +158,7 @@ namespace StandInServer
         [JsonProperty("hardCurrency")] public int HardCurrency { get; set; }
         [JsonProperty("daysOfFanBoost")] public int DaysOfFanBoost { get; set; }
         [JsonProperty("packRewardTypes")] public List<string> PackRewardTypes { get; set; }
+        [JsonProperty("googlePlayStoreId")] public string GooglePlayStoreId { get; set; }
     }
 
     /// <summary>Packs.json: the special card types and, by PackType name, how each pack is drawn.</summary>
