@@ -10,8 +10,10 @@ namespace StandInServer
     /// <summary>
     /// One client connection. The handshake must carry the cookie "session" of a stored account,
     /// else it is refused (400) and the client keeps retrying. After the open the server sends
-    /// INITIAL_DATA (messageId 0) with a new numbering session, so the client restarts its
-    /// de-duplication; every later frame gets the next positive messageId of this connection.
+    /// INITIAL_DATA (messageId 0) with the account's numbering session, which lasts as long as the
+    /// server runs: a reconnect goes on with the same session and the next positive messageIds,
+    /// while a new server gives a new session, so the client restarts its de-duplication. Ids stay
+    /// above the lastReceivedMessageId that the client's frames carry.
     /// PING gets PONG; every other frame goes to MessageHandlers, and a request's reply goes out
     /// as SERVER_RESPONSE with requestMessageId = the request's messageId.
     /// </summary>
@@ -28,8 +30,9 @@ namespace StandInServer
         private MessageHandlers handlers;
         private MatchService matches;
         private Account account;
-        private string numberingSession;
-        private long nextMessageId = 1;
+        /// <summary>Each account's numbering session and next messageId, kept across connections.</summary>
+        private static readonly ConcurrentDictionary<long, Numbering> numberings = new ConcurrentDictionary<long, Numbering>();
+        private Numbering numbering;
         private long lastClientMessageId;
         /// <summary>False once a newer connection of the same user took over: its close is not a disconnect.</summary>
         private bool matchesForgetOnClose = true;
@@ -76,7 +79,7 @@ namespace StandInServer
                 return;
             }
 
-            numberingSession = Guid.NewGuid().ToString("N");
+            numbering = numberings.GetOrAdd(account.UserId, id => new Numbering());
             ServerLog.Line("WS user " + account.UserId + " connected (" + ID + ")");
 
             // INITIAL_DATA goes out a moment after the open, not from inside it: websocket-sharp
@@ -112,7 +115,7 @@ namespace StandInServer
             }
             var initialData = Frames.Of("INITIAL_DATA", new JObject
             {
-                ["session"] = numberingSession,
+                ["session"] = numbering.Session,
                 ["userInfoJson"] = userInfoJson,
                 ["gameDataJson"] = gameDataJson
             });
@@ -187,6 +190,11 @@ namespace StandInServer
             string type = message.Value<string>("type") ?? "";
             long messageId = message["messageId"] != null && message["messageId"].Type == JTokenType.Integer ? message.Value<long>("messageId") : 0;
             Interlocked.Exchange(ref lastClientMessageId, Math.Max(Interlocked.Read(ref lastClientMessageId), messageId));
+            long clientLastReceived = message["lastReceivedMessageId"] != null && message["lastReceivedMessageId"].Type == JTokenType.Integer ? message.Value<long>("lastReceivedMessageId") : 0;
+            lock (numbering)
+            {
+                numbering.NextId = Math.Max(numbering.NextId, clientLastReceived + 1);
+            }
 
             if (type == "PING")
             {
@@ -237,11 +245,21 @@ namespace StandInServer
                 {
                     return false;
                 }
-                frame["messageId"] = numbered ? nextMessageId++ : 0;
+                lock (numbering)
+                {
+                    frame["messageId"] = numbered ? numbering.NextId++ : 0;
+                }
                 frame["lastReceivedMessageId"] = Interlocked.Read(ref lastClientMessageId);
                 Send(frame.ToString(Formatting.None));
                 return true;
             }
         }
+    }
+
+    /// <summary>An account's numbering of server frames.</summary>
+    internal sealed class Numbering
+    {
+        public readonly string Session = Guid.NewGuid().ToString("N");
+        public long NextId = 1;
     }
 }

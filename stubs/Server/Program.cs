@@ -102,7 +102,7 @@ namespace StandInServer
 
             ServerData data = ServerData.Load(settings.ContentDir, settings.DataDir);
             AccountStore accounts = new AccountStore(settings.DataDir, data);
-            MatchService matches = new MatchService(data, accounts);
+            MatchService matches = new MatchService(data, accounts, settings.DataDir);
             MessageHandlers handlers = new MessageHandlers(data, accounts, matches);
 
             var server = new HttpServer(IPAddress.Loopback, settings.Port);
