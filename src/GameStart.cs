@@ -166,7 +166,7 @@ public static class GameStart
         var info = menu.cardInfoViewController;
         var tutorial = menu.menuTutorialViewController;
         tutorial.upgradeCardButton = info.upgradeButton;
-        info.upgradeButton.onClick.AddListener(info.ButtonClick_Upgrade);
+        info.upgradeButton.onClick.AddPersistentListener(info.ButtonClick_Upgrade);
         var window = Add<RectTransform>(info.panel.gameObject, "window").transform;
         foreach (Transform child in info.panel.transform.Cast<Transform>().ToList())
         {
@@ -176,7 +176,7 @@ public static class GameStart
             }
         }
         var backdrop = Add<UnityEngine.UI.Button>(info.panel.gameObject, "backdrop");
-        backdrop.onClick.AddListener(info.Close);
+        backdrop.onClick.AddPersistentListener(info.Close);
         backdrop.transform.SetSiblingIndex(0);
 
         var cardsPanel = LayoutParent(menu.cardsViewController).gameObject;
@@ -192,8 +192,8 @@ public static class GameStart
         foreach (var panel in new[] { tutorial.packPanel, tutorial.commonCardPanel, tutorial.specialCardsPanel, tutorial.specialCardsClickPanel, tutorial.shopPanel, tutorial.letsWinPanel })
         {
             var button = Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton");
-            button.onClick.AddListener(panel.Close);
-            button.onClick.AddListener(tutorial.ButtonClick_PanelClose);
+            button.onClick.AddPersistentListener(panel.Close);
+            button.onClick.AddPersistentListener(tutorial.ButtonClick_PanelClose);
         }
     }
 
@@ -205,13 +205,13 @@ public static class GameStart
     {
         foreach (var panel in new[] { tutorial.welcomePanel, tutorial.flowPanel, tutorial.shootPanel, tutorial.recoverPanel, tutorial.upsideDownPanel })
         {
-            Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton").onClick.AddListener(panel.Close);
+            Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton").onClick.AddPersistentListener(panel.Close);
         }
         var halfTime = tutorial.halfTimePanel.transform;
         tutorial.halfTimeLabel.transform.SetParent(halfTime, false);
-        Add<UnityEngine.UI.Button>(halfTime.gameObject, "keepPlayingButton").onClick.AddListener(tutorial.ButtonClick_KeepPlaying);
+        Add<UnityEngine.UI.Button>(halfTime.gameObject, "keepPlayingButton").onClick.AddPersistentListener(tutorial.ButtonClick_KeepPlaying);
         var skip = Add<UnityEngine.UI.Button>(halfTime.gameObject, "skipButton");
-        skip.onClick.AddListener(tutorial.ButtonClick_Skip);
+        skip.onClick.AddPersistentListener(tutorial.ButtonClick_Skip);
         tutorial.skipButtonLabel.transform.SetParent(skip.transform, false);
     }
 
@@ -322,7 +322,7 @@ public static class GameStart
         Add<UnityEngine.UI.Image>(match.coinRemoteGo, "Picture");
         match.luckChooserViewController.spinWheelHand.AddComponent<AnimationController>();
         match.luckChooserViewController.swipeDetector.scrollRect = match.luckChooserViewController.luckScrollRect;
-        match.emoteButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(match.emoteViewController.Toggle);
+        match.emoteButton.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(match.emoteViewController.Toggle);
         return match;
     }
 

@@ -145,6 +145,19 @@ namespace UnityEngine
             {
                 throw new MissingMethodException(live.GetType().Name + " has no public " + target.Substring(dot + 1) + " taking " + args.Length + " argument(s)");
             }
+            // As the scene's button would: a shown button wired to this handler is clicked, with
+            // every listener it has.
+            UnityEngine.UI.Button button = args.Length > 0 ? null : Object.FindObjectsOfType<UnityEngine.UI.Button>()
+                .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.onClick.listeners.Any(d => d.Target == (object)live && d.Method == method));
+            if (button != null)
+            {
+                if (button.interactable)
+                {
+                    button.onClick.Invoke();
+                }
+                Console.WriteLine("> " + target + (button.interactable ? "" : ": the button is not interactable"));
+                return;
+            }
             ParameterInfo[] parameters = method.GetParameters();
             object[] values = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)

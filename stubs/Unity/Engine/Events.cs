@@ -13,6 +13,17 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
 
+        /// <summary>
+        /// The first listeners are the persistent ones, which a scene wires in Unity's inspector:
+        /// they run first, and RemoveListener and RemoveAllListeners leave them, as in Unity.
+        /// </summary>
+        internal int persistentCount;
+
+        protected void AddPersistentDelegate(Delegate d)
+        {
+            listeners.Insert(persistentCount++, d);
+        }
+
         protected void AddDelegate(Delegate d)
         {
             if (d != null)
@@ -28,7 +39,7 @@ namespace UnityEngine.Events
                 return;
             }
             int i = listeners.FindLastIndex(x => x.Equals(d));
-            if (i >= 0)
+            if (i >= persistentCount)
             {
                 listeners.RemoveAt(i);
             }
@@ -36,13 +47,14 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners()
         {
-            listeners.Clear();
+            listeners.RemoveRange(persistentCount, listeners.Count - persistentCount);
         }
 
         // Used by Instantiate: a copy whose listeners on template objects are bound to the clone's objects.
         internal UnityEventBase CloneWith(Func<object, object> remapTarget)
         {
             UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+            copy.persistentCount = persistentCount;
             foreach (Delegate d in listeners)
             {
                 object target = d.Target;
@@ -71,6 +83,12 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddDelegate(call);
+        }
+
+        /// <summary>Stand-in only: a listener as the scene sets it in the inspector.</summary>
+        public void AddPersistentListener(UnityAction call)
+        {
+            AddPersistentDelegate(call);
         }
 
         public void RemoveListener(UnityAction call)
