@@ -1,44 +1,22 @@
-using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// The Cards, card info, profile, settings and redeem code screens of a returning player, against
 /// the stand-in backend as its own process: each change shows at once, is kept when the server
 /// accepts it and taken back when it refuses.
 /// </summary>
-public class CardsProfileTests
+public class CardsProfileTests : BackendTest
 {
     private const int MaxFrames = 60 * 60;
     private const string Session = "cards-session";
 
-    private BackendProcess backend;
     private MenuViewController menu;
     private UserInfo user;
-
-    [SetUp]
-    public void SetUp()
-    {
-        backend = new BackendProcess();
-        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
-        PlayerPrefs.DeleteAll();
-    }
-
-    [TearDown]
-    public void TearDown()
-    {
-        backend.Dispose();
-        Environment.SetEnvironmentVariable("BALANCER_URL", null);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator CardInfoShowsTheCardAndAnUpgradeIsKeptOrAskedForWhatIsMissing()
@@ -140,7 +118,7 @@ public class CardsProfileTests
         yield return Until(() => (string)Stored("userInfo.accountInfo.alias") == "Striker", "the alias stored");
 
         profile.OnChange_AliasInputField("Abc");
-        yield return Until(() => AlertShows(null, "Your name must be between 4 and 15 characters long."), "the length alert");
+        yield return Until(() => AlertShows("Your name must be between 4 and 15 characters long."), "the length alert");
         AlertViewController.Instance.ButtonClick(0);
         Assert.AreEqual("Striker", user.accountInfo.alias.Value);
 
@@ -255,59 +233,23 @@ public class CardsProfileTests
         CollectionAssert.AreEqual(new[] { CardType.FOUL, CardType.MANO, CardType.CANITO, CardType.PRESION }, user.specialCardsDeck);
     }
 
-    /// <summary>Whether the server can write the accounts folder (when not, each change answers 500).</summary>
-    private void StorageWorks(bool works)
-    {
-        if (works)
-        {
-            File.Delete(backend.AccountsDir);
-            Directory.CreateDirectory(backend.AccountsDir);
-        }
-        else
-        {
-            Directory.Delete(backend.AccountsDir, true);
-            File.WriteAllText(backend.AccountsDir, "");
-        }
-    }
-
     private CommonCardItem Cell(CardType card)
     {
         return menu.cardsViewController.GetComponentsInChildren<CommonCardItem>().First(c => c.cardType == card);
     }
 
-    private static string Text(LocKey key)
-    {
-        return Localization.FixArabic(Localization.LocalizeKey(key));
-    }
-
-    private static bool AlertShows(LocKey? key, string text = null)
-    {
-        var alert = AlertViewController.Instance;
-        return alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == (text ?? Text(key.Value));
-    }
-
     /// <summary>A value of the stored account, by JSON path.</summary>
     private JToken Stored(string path)
     {
-        return JObject.Parse(File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json"))).SelectToken(path);
+        return StoredAccount.SelectToken(path);
     }
 
     /// <summary>The Back key on a screen closes it.</summary>
-    private static IEnumerator Back(Panel screen)
+    private IEnumerator Back(Panel screen)
     {
         yield return Until(() => screen.panel.state == TransitionState.OPEN, screen.name + " to open");
         Input.PressKey(KeyCode.Escape);
         yield return Until(() => screen.panel.state == TransitionState.CLOSE, screen.name + " to close");
-    }
-
-    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f)
-    {
-        float end = Time.time + seconds;
-        while (!done())
-        {
-            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
-            yield return null;
-        }
     }
 
     /// <summary>
@@ -316,32 +258,20 @@ public class CardsProfileTests
     /// </summary>
     private IEnumerator StartAtHome(JObject changes = null)
     {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
+        var userInfo = PlayedUserInfo(new JObject { ["levelExperience"] = 60, ["softCurrency"] = 250, ["wins"] = 5, ["ties"] = 2, ["losses"] = 3 });
         var settings = new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge };
         userInfo.Merge(new JObject
         {
-            ["accountInfo"] = new JObject { ["userId"] = 1, ["alias"] = "Tester" },
             ["cardInfos"] = new JObject
             {
                 ["PASE"] = new JObject { ["cards"] = 2 }, ["GAMBETA"] = new JObject { ["level"] = 5, ["cards"] = 50 },
                 ["MANO"] = null, ["CANITO"] = null, ["PRESION"] = null, ["APILADA"] = null, ["SIGA_SIGA"] = null
-            },
-            ["statsInfo"] = new JObject
-            {
-                ["level"] = 3, ["levelExperience"] = 60, ["totalExperience"] = 130, ["softCurrency"] = 250, ["wins"] = 5, ["ties"] = 2, ["losses"] = 3,
-                ["rewards"] = new JArray(), ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
             }
         }, settings);
         userInfo.Merge(changes ?? new JObject(), settings);
-        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray(Session), ["createdAt"] = now };
-        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
-        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=" + Session);
-        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", 3);
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-        yield return Until(() => Object.FindObjectOfType<HomeViewController>() is HomeViewController home && home.panel.state == TransitionState.OPEN, "the home screen");
-        menu = Object.FindObjectOfType<MenuViewController>();
-        user = InformationController.Instance.UserInfo;
+        SeedAccount(userInfo, Session);
+        yield return Launch(() => HomeOpen, "the home screen");
+        menu = Menu;
+        user = User;
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
 using Object = UnityEngine.Object;
 
@@ -14,36 +13,22 @@ using Object = UnityEngine.Object;
 /// stand-in backend run as its own process; each result is checked on both sides (the client's
 /// model and the account the server stored).
 /// </summary>
-public class EconomyTests
+public class EconomyTests : BackendTest
 {
     private const int MaxFrames = 60 * 90;
     private const long Hour = 3600L * 1000;
 
-    private BackendProcess backend;
-    private long now;
-
-    private static MenuViewController Menu => Object.FindObjectOfType<MenuViewController>();
-    private static UserInfo User => Singleton<InformationController>.Instance.UserInfo;
-    private JObject Stored => (JObject)JObject.Parse(File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json")))["userInfo"];
+    private JObject Stored => (JObject)StoredAccount["userInfo"];
     private JObject StoredStats => (JObject)Stored["statsInfo"];
 
-    [SetUp]
-    public void SetUp()
-    {
-        backend = new BackendProcess();
-        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
-        PlayerPrefs.DeleteAll();
-        now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-    }
+    /// <summary>The waits here count unscaled time.</summary>
+    protected override float Clock => Time.unscaledTime;
 
+    /// <summary>NUnit runs it before BackendTest.TearDown.</summary>
     [TearDown]
-    public void TearDown()
+    public void ResetStore()
     {
         UnityEngine.Purchasing.StandInStore.Paid = false;
-        backend.Dispose();
-        Environment.SetEnvironmentVariable("BALANCER_URL", null);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
     }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
@@ -135,14 +120,14 @@ public class EconomyTests
         yield return StartGame(new JObject { ["lastRedeemedDailyReward"] = 3, ["firstDailyRewardDate"] = now - 96 * Hour }, () => IsOpen(Menu.dailyRewardViewController));
         var daily = Menu.dailyRewardViewController;
         Assert.AreEqual(1, User.CurrentDay);
-        string stored = File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json"));
+        string stored = File.ReadAllText(AccountFile);
 
         backend.Stop();
         daily.ButtonClick_Collect();
         yield return Until(() => AlertShows(LocKey.DAILY_REWARD_CONSUME_ERROR), "the error");
         Assert.IsTrue(IsOpen(daily) && daily.collectButton.gameObject.activeSelf);
         Assert.AreEqual(3, User.statsInfo.lastRedeemedDailyReward);
-        Assert.AreEqual(stored, File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json")));
+        Assert.AreEqual(stored, File.ReadAllText(AccountFile));
     }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
@@ -278,21 +263,6 @@ public class EconomyTests
 
     private static bool IsOpen(Panel panel) => panel.panel.state == TransitionState.OPEN;
 
-    private static bool AlertShows(LocKey key)
-    {
-        var alert = AlertViewController.Instance;
-        return alert != null && alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == Localization.FixArabic(Localization.LocalizeKey(key));
-    }
-
-    private static bool HomeOpen
-    {
-        get
-        {
-            var home = Object.FindObjectOfType<HomeViewController>();
-            return home != null && home.panel.state == TransitionState.OPEN;
-        }
-    }
-
     private void AssertSameAsStored()
     {
         JObject stored = Stored;
@@ -308,45 +278,19 @@ public class EconomyTests
         }
     }
 
-    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f)
-    {
-        float end = Time.unscaledTime + seconds;
-        while (!done())
-        {
-            Assert.IsTrue(Time.unscaledTime < end, "Waited " + seconds + " s for " + what);
-            yield return null;
-        }
-    }
-
     /// <summary>
     /// A returning player (tutorial done, today's daily reward taken, no pack ready) with these
     /// stats, signed in with the stored cookie; waits until the menu has opened what Home.Open chose.
     /// </summary>
     private IEnumerator StartGame(JObject stats, Func<bool> ready = null)
     {
-        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
-        userInfo["accountInfo"]["userId"] = 1;
-        userInfo["accountInfo"]["alias"] = "Tester";
+        var userInfo = PlayedUserInfo(new JObject { ["softCurrency"] = 250, ["hardCurrency"] = 7, ["goalPackAvailableDate"] = now });
+        ((JObject)userInfo["statsInfo"]).Merge(stats, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
         foreach (var card in ((JObject)userInfo["cardInfos"]).Properties().Where(p => p.Value.Type == JTokenType.Object))
         {
             card.Value["cards"] = 1;
         }
-        var defaults = new JObject
-        {
-            ["level"] = 3, ["totalExperience"] = 130, ["softCurrency"] = 250, ["hardCurrency"] = 7, ["rewards"] = new JArray(),
-            ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now, ["goalPackAvailableDate"] = now
-        };
-        defaults.Merge(stats, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        ((JObject)userInfo["statsInfo"]).Merge(defaults, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray("economy"), ["createdAt"] = now };
-        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
-        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=economy");
-        if (!PlayerPrefs.HasKey("ARENA_NOTIFICATION_LAST_LEVEL"))
-        {
-            PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", (int)userInfo["statsInfo"]["level"]);
-        }
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-        yield return Until(() => Menu != null && (ready ?? (() => HomeOpen))(), "the menu");
+        SeedAccount(userInfo, "economy");
+        yield return Launch(() => Menu != null && (ready ?? (() => HomeOpen))(), "the menu");
     }
 }

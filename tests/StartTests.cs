@@ -14,38 +14,15 @@ using Object = UnityEngine.Object;
 /// The start of the game as the program runs it (scene "Splash"), against the stand-in backend
 /// running as its own process: sign-in, connection, the menu, and the error paths on the way.
 /// </summary>
-public class StartTests
+public class StartTests : BackendTest
 {
     private const int MaxFrames = 60 * 60;
     private const string ReturningSession = "returning-session";
 
-    private BackendProcess backend;
-
-    [SetUp]
-    public void SetUp()
-    {
-        backend = new BackendProcess();
-        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
-
-    [TearDown]
-    public void TearDown()
-    {
-        backend.Dispose();
-        Environment.SetEnvironmentVariable("BALANCER_URL", null);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
-
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator NewPlayerIsRegisteredAsGuestAndGoesIntoTheTutorialMatch()
     {
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-
-        yield return Until(() => MatchOpen, "the tutorial match");
+        yield return Launch(() => MatchOpen, "the tutorial match");
 
         Assert.AreEqual(1, backend.AccountCount);
         Assert.AreEqual(1, backend.Logged("registerGuest -> 200"));
@@ -57,12 +34,9 @@ public class StartTests
     public IEnumerator ReturningPlayerSignsInWithTheStoredCookieAndSeesTheHomeScreen()
     {
         SeedReturningAccount();
-        backend.Start();
-        SceneManager.LoadScene("Splash");
+        yield return Launch(() => HomeOpen, "the home screen");
 
-        yield return Until(() => HomeOpen, "the home screen");
-
-        var menu = Object.FindObjectOfType<MenuViewController>();
+        var menu = Menu;
         Assert.AreEqual("Tester", menu.homeViewController.userAlias.text);
         Assert.AreEqual("3", menu.headerViewController.levelLabel.text);
         Assert.AreEqual("60/100", menu.headerViewController.experienceLabel.text);
@@ -99,10 +73,7 @@ public class StartTests
     public IEnumerator UnsupportedClientVersionShowsTheUpdateAlert()
     {
         File.WriteAllText(Path.Combine(backend.DataDir, "ServerSettings.json"), "{ \"supportedVersions\": [ \"12\" ] }");
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-
-        yield return Until(() => AlertShows(LocKey.SPLASH_ERROR_NEED_UPDATE), "the update alert");
+        yield return Launch(() => AlertShows(LocKey.SPLASH_ERROR_NEED_UPDATE), "the update alert");
         Assert.AreEqual(1, backend.Logged("NO_SERVER_FOUND") + backend.Logged("not served"));
         Assert.AreEqual(0, backend.AccountCount);
     }
@@ -112,15 +83,13 @@ public class StartTests
     {
         backend.Start();
         // The accounts folder cannot be written: the registration fails on the server.
-        Directory.Delete(backend.AccountsDir);
-        File.WriteAllText(backend.AccountsDir, "");
+        StorageWorks(false);
         SceneManager.LoadScene("Splash");
 
         yield return Until(() => AlertShows(UserServiceResult.CONNECTION_FAILED.GetLocKey()), "the registration's retry alert");
         Assert.AreEqual(LocKey.RETRY.ToString(), AlertButtonKey(0));
 
-        File.Delete(backend.AccountsDir);
-        Directory.CreateDirectory(backend.AccountsDir);
+        StorageWorks(true);
         AlertViewController.Instance.ButtonClick(0);
         yield return Until(() => MatchOpen, "the menu");
         Assert.AreEqual(1, backend.AccountCount);
@@ -130,10 +99,7 @@ public class StartTests
     public IEnumerator ExpiredCookieLogsOutAndSignsInAgain()
     {
         PlayerPrefs.SetString("PHANTOM_COOKIE", "session=expired");
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-
-        yield return Until(() => MatchOpen, "the menu");
+        yield return Launch(() => MatchOpen, "the menu");
 
         Assert.AreEqual(1, backend.Logged("locatePlayer -> 401"));
         Assert.AreEqual(1, backend.AccountCount);
@@ -145,9 +111,7 @@ public class StartTests
     public IEnumerator DroppedSocketShowsTheReconnectPanelAndReconnects()
     {
         SeedReturningAccount();
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-        yield return Until(() => HomeOpen, "the home screen");
+        yield return Launch(() => HomeOpen, "the home screen");
         int initialData = 0;
         WebSocketEventManager.Instance.OnMessageReceivedEvent.AddListener(message => initialData += message is InitialDataMessage ? 1 : 0);
 
@@ -164,40 +128,10 @@ public class StartTests
         Assert.AreEqual(2, backend.Logged("INITIAL_DATA sent"));
     }
 
-    private static bool HomeOpen
-    {
-        get
-        {
-            var home = Object.FindObjectOfType<HomeViewController>();
-            return home != null && home.panel.state == TransitionState.OPEN;
-        }
-    }
-
-    private static bool MatchOpen
-    {
-        get { return Object.FindObjectOfType<MenuViewController>() != null && MatchViewController.Instance.panel.state == TransitionState.OPEN; }
-    }
-
-    private static bool AlertShows(LocKey key)
-    {
-        var alert = AlertViewController.Instance;
-        return alert != null && alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == Localization.FixArabic(Localization.LocalizeKey(key));
-    }
-
     private static string AlertButtonKey(int index)
     {
         var label = AlertViewController.Instance.buttonLabels[index].text;
-        return Enum.GetValues(typeof(LocKey)).Cast<LocKey>().First(k => Localization.FixArabic(Localization.LocalizeKey(k)) == label).ToString();
-    }
-
-    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f)
-    {
-        float end = Time.time + seconds;
-        while (!done())
-        {
-            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
-            yield return null;
-        }
+        return Enum.GetValues(typeof(LocKey)).Cast<LocKey>().First(k => Text(k) == label).ToString();
     }
 
     /// <summary>
@@ -205,19 +139,6 @@ public class StartTests
     /// </summary>
     private void SeedReturningAccount()
     {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
-        userInfo["accountInfo"]["userId"] = 1;
-        userInfo["accountInfo"]["alias"] = "Tester";
-        var stats = (JObject)userInfo["statsInfo"];
-        stats.Merge(new JObject
-        {
-            ["level"] = 3, ["levelExperience"] = 60, ["totalExperience"] = 130, ["softCurrency"] = 250, ["hardCurrency"] = 7,
-            ["rewards"] = new JArray(), ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
-        }, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray(ReturningSession), ["createdAt"] = now };
-        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
-        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=" + ReturningSession);
-        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", 3);
+        SeedAccount(PlayedUserInfo(new JObject { ["levelExperience"] = 60, ["softCurrency"] = 250, ["hardCurrency"] = 7 }), ReturningSession);
     }
 }

@@ -1,12 +1,9 @@
-using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -16,28 +13,9 @@ using Object = UnityEngine.Object;
 /// tutorial after it, from the real start against the stand-in backend. The user's moves go through
 /// the scene's buttons and drags of hand cards onto the drop zones.
 /// </summary>
-public class TutorialTests
+public class TutorialTests : BackendTest
 {
     private const int MaxFrames = 60 * 60 * 3;
-    private BackendProcess backend;
-
-    [SetUp]
-    public void SetUp()
-    {
-        backend = new BackendProcess();
-        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
-
-    [TearDown]
-    public void TearDown()
-    {
-        backend.Dispose();
-        Environment.SetEnvironmentVariable("BALANCER_URL", null);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
-    }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator NewAccountPlaysTheTutorialMatchOnPastHalfTimeToItsWin()
@@ -51,7 +29,7 @@ public class TutorialTests
 
         Assert.IsTrue(match.players.Any(p => p.NeedsCommonRefill()), "the hands were played out");
         Assert.AreEqual(match.GetLocalPlayer().userId, match.winnerId);
-        Assert.AreEqual(TutorialStep.OPEN_PACK, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+        Assert.AreEqual(TutorialStep.OPEN_PACK, User.TutorialStep);
         yield return ExpectXpGained(Singleton<InformationController>.Instance.GameData.GetUserExperienceRequirementToPass(1));
         Assert.IsTrue(EndScreen.backToMenuButtonGo.activeSelf);
     }
@@ -64,7 +42,7 @@ public class TutorialTests
 
         Click(Tutorial.halfTimePanel, "skipButton");
         yield return Until(() => EndScreen.winPanel.state == TransitionState.OPEN, "the end screen");
-        Assert.AreEqual(TutorialStep.OPEN_PACK, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+        Assert.AreEqual(TutorialStep.OPEN_PACK, User.TutorialStep);
 
         EndScreen.GoToMenu();
         yield return Until(() => Menu.menuTutorialViewController.packPanel.state == TransitionState.OPEN, "the menu tutorial's pack");
@@ -77,7 +55,7 @@ public class TutorialTests
         PlayerPrefs.SetInt(UserInfo.TUTORIAL_STEP, (int)TutorialStep.OPEN_PACK);
         yield return StartGame(false);
         var tutorial = Menu.menuTutorialViewController;
-        var userInfo = Singleton<InformationController>.Instance.UserInfo;
+        var userInfo = User;
         yield return Until(() => tutorial.packPanel.state == TransitionState.OPEN, "the pack panel");
 
         ClosePanel(tutorial.packPanel);
@@ -128,14 +106,12 @@ public class TutorialTests
         yield return StartGame(false);
         yield return Until(() => Menu.menuTutorialViewController.packPanel.state == TransitionState.OPEN, "the pack panel");
         // The account cannot be stored: the server takes the opening back and answers an error.
-        Directory.Delete(backend.AccountsDir, true);
-        File.WriteAllText(backend.AccountsDir, "");
+        StorageWorks(false);
 
         ClosePanel(Menu.menuTutorialViewController.packPanel);
-        string error = Localization.FixArabic(Localization.LocalizeKey(LocKey.LEVEL_UP_CONSUME_ERROR));
-        yield return Until(() => AlertViewController.Instance.panel.state == TransitionState.OPEN && AlertViewController.Instance.messageLabel.text == error, "the error");
+        yield return Until(() => AlertShows(LocKey.LEVEL_UP_CONSUME_ERROR), "the error");
         Assert.AreNotEqual(TransitionState.OPEN, Menu.packRewardViewController.panel.state);
-        CollectionAssert.AreEqual(new[] { PackType.TUTORIAL }, Singleton<InformationController>.Instance.UserInfo.statsInfo.rewards);
+        CollectionAssert.AreEqual(new[] { PackType.TUTORIAL }, User.statsInfo.rewards);
         Assert.AreEqual(1, backend.Logged("ERROR WS user 1 CONSUME_PACK"));
     }
 
@@ -144,7 +120,7 @@ public class TutorialTests
     {
         SeedPlayedAccount();
         yield return StartGame(false);
-        yield return Until(() => Menu.homeViewController.panel.state == TransitionState.OPEN, "the home screen");
+        yield return Until(() => HomeOpen, "the home screen");
         Menu.homeViewController.ButtonClick_Settings();
         Menu.settingsViewController.OnClick_ReplayTutorial();
         yield return FirstHalf(LocKey.TUTORIAL_REPLAY_GREAT);
@@ -154,23 +130,20 @@ public class TutorialTests
         yield return ExpectXpGained(0);
         Assert.AreEqual("3", EndScreen.winLevelBar.levelLabel.text);
         Assert.IsFalse(PlayerPrefs.HasKey(UserInfo.TUTORIAL_STEP));
-        Assert.AreEqual(TutorialStep.FINISHED, Singleton<InformationController>.Instance.UserInfo.TutorialStep);
+        Assert.AreEqual(TutorialStep.FINISHED, User.TutorialStep);
 
         EndScreen.GoToMenu();
-        yield return Until(() => Menu.homeViewController.panel.state == TransitionState.OPEN, "the home screen");
+        yield return Until(() => HomeOpen, "the home screen");
         Assert.AreEqual(TransitionState.CLOSE, Menu.menuTutorialViewController.packPanel.state);
     }
 
-    private static MenuViewController Menu => Object.FindObjectOfType<MenuViewController>();
     private static TutorialViewController Tutorial => MatchViewController.Instance.tutorialViewController;
     private static EndGameViewController EndScreen => MatchViewController.Instance.endGameViewController;
 
     /// <summary>Starts the game; a new account's first start opens the tutorial match against Sr. Bot.</summary>
     private IEnumerator StartGame(bool tutorialMatch = true)
     {
-        backend.Start();
-        SceneManager.LoadScene("Splash");
-        yield return Until(() => Menu != null && (!tutorialMatch || MatchViewController.Instance.panel.state == TransitionState.OPEN), "the menu");
+        yield return Launch(() => tutorialMatch ? MatchOpen : Menu != null, "the menu");
         if (tutorialMatch)
         {
             var match = MatchViewController.Instance.Match;
@@ -201,7 +174,7 @@ public class TutorialTests
             PlayOwnTurn();
         });
         Assert.AreEqual(panels.Length, seen);
-        Assert.AreEqual(Localization.FixArabic(Localization.LocalizeKey(halfTimeText)), Tutorial.halfTimeLabel.text);
+        Assert.AreEqual(Text(halfTimeText), Tutorial.halfTimeLabel.text);
     }
 
     /// <summary>On the user's turn, drags the first usable hand card onto a drop zone that takes it.</summary>
@@ -246,7 +219,7 @@ public class TutorialTests
         Click(panel, "closeButton");
     }
 
-    private static IEnumerator ExpectXpGained(int xp)
+    private IEnumerator ExpectXpGained(int xp)
     {
         string text = Localization.FixArabic(string.Format(Localization.LocalizeKey(LocKey.EXPERIENCE_GAINED), xp));
         yield return Until(() => EndScreen.winLevelBar.experienceAmountLabel.text == text, "+" + xp + " XP");
@@ -254,36 +227,12 @@ public class TutorialTests
 
     private int StoredCardLevel(CardType card)
     {
-        var account = JObject.Parse(File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json")));
-        return (int)account["userInfo"]["cardInfos"][card.ToString()]["level"];
+        return (int)StoredAccount["userInfo"]["cardInfos"][card.ToString()]["level"];
     }
 
     /// <summary>An account past the tutorial (level 3, no pack waiting) and the device's cookie of its session.</summary>
     private void SeedPlayedAccount()
     {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
-        userInfo["accountInfo"]["userId"] = 1;
-        userInfo["accountInfo"]["alias"] = "Tester";
-        ((JObject)userInfo["statsInfo"]).Merge(new JObject
-        {
-            ["level"] = 3, ["levelExperience"] = 60, ["totalExperience"] = 130, ["rewards"] = new JArray(),
-            ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
-        }, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray("played"), ["createdAt"] = now };
-        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
-        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=played");
-        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", 3);
-    }
-
-    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f, Action each = null)
-    {
-        float end = Time.time + seconds;
-        while (!done())
-        {
-            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
-            each?.Invoke();
-            yield return null;
-        }
+        SeedAccount(PlayedUserInfo(new JObject { ["levelExperience"] = 60 }), "played");
     }
 }
