@@ -29,8 +29,8 @@ namespace StandInServer
 
     public sealed class BotSettings
     {
-        [JsonProperty("aliases")] public List<string> Aliases { get; set; } = new List<string> { "Bot" };
-        [JsonProperty("pictureIds")] public List<int> PictureIds { get; set; } = new List<int> { 0 };
+        [JsonProperty("aliases")] public List<string> Aliases { get; set; }
+        [JsonProperty("pictureIds")] public List<int> PictureIds { get; set; }
         /// <summary>Level of the bot's common cards in each arena (1 where not given).</summary>
         [JsonProperty("cardLevels")] public Dictionary<string, int> CardLevels { get; set; } = new Dictionary<string, int>();
         [JsonProperty("specialCardsDeck")] public List<string> SpecialCardsDeck { get; set; } = new List<string>();
