@@ -6,10 +6,8 @@ using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
 using WebSocketEvents;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Matches against the stand-in backend's bot, from the home screen: matchmaking (and its failures),
@@ -17,20 +15,15 @@ using Object = UnityEngine.Object;
 /// game screen and back. The backend runs as its own process with short turns (its data folder's
 /// GameData.json) and a quick opponent search (Matches.json).
 /// </summary>
-public class OnlineMatchTests
+public class OnlineMatchTests : BackendTest
 {
     private const int MaxFrames = 60 * 60 * 3;
     /// <summary>Both sides' match clocks run this much faster than the wall clock.</summary>
     private const float Speed = 6f;
-    private BackendProcess backend;
 
     [SetUp]
-    public void SetUp()
+    public void ShortTurnsAndQuickSearch()
     {
-        backend = new BackendProcess();
-        Environment.SetEnvironmentVariable("BALANCER_URL", backend.BalancerUrl);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
         var game = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "GameData.json")));
         game["turnDuration"] = 3;
         game["quickTurnDuration"] = 3;
@@ -43,13 +36,9 @@ public class OnlineMatchTests
     }
 
     [TearDown]
-    public void TearDown()
+    public void NormalSpeed()
     {
         Time.timeScale = 1f;
-        backend.Dispose();
-        Environment.SetEnvironmentVariable("BALANCER_URL", null);
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.Save();
     }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
@@ -85,7 +74,7 @@ public class OnlineMatchTests
         Assert.AreEqual(result == "win" ? 300 : result == "tie" ? 250 : 200, stats.softCurrency.Value, result);
         Assert.AreEqual(60 + (result == "win" ? 20 : result == "tie" ? 10 : 5), stats.levelExperience.Value);
         Assert.AreEqual(1, backend.Logged("ended: " + result));
-        var stored = JObject.Parse(File.ReadAllText(Path.Combine(backend.AccountsDir, "1.json")))["userInfo"]["statsInfo"];
+        var stored = StoredAccount["userInfo"]["statsInfo"];
         Assert.AreEqual(stats.softCurrency.Value, (int)stored["softCurrency"]);
 
         view.endGameViewController.GoToMenu();
@@ -270,9 +259,9 @@ public class OnlineMatchTests
 
     // ------------------------------------------------------------------ helpers
 
-    private static MenuViewController Menu => Object.FindObjectOfType<MenuViewController>();
-    private static StatsInfo Stats => InformationController.Instance.UserInfo.statsInfo;
-    private static bool HomeOpen => Menu != null && Menu.homeViewController.panel.state == TransitionState.OPEN;
+    private static StatsInfo Stats => User.statsInfo;
+    /// <summary>The menu's own home screen open (not the base's: any live home view).</summary>
+    private static new bool HomeOpen => Menu != null && Menu.homeViewController.panel.state == TransitionState.OPEN;
 
     private static bool EndGameOpen
     {
@@ -281,12 +270,6 @@ public class OnlineMatchTests
             var end = MatchViewController.Instance.endGameViewController;
             return new[] { end.winPanel, end.losePanel, end.tiePanel }.Any(p => p.state == TransitionState.OPEN);
         }
-    }
-
-    private static bool AlertShows(LocKey key)
-    {
-        var alert = AlertViewController.Instance;
-        return alert != null && alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == Localization.FixArabic(Localization.LocalizeKey(key));
     }
 
     private void Matches(Action<JObject> change)
@@ -324,23 +307,10 @@ public class OnlineMatchTests
     /// <summary>A returning player (user 1) of that level and coins, on the home screen.</summary>
     private IEnumerator Home(int level, int coins)
     {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        var userInfo = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "NewAccount.json")));
-        userInfo["accountInfo"]["userId"] = 1;
-        userInfo["accountInfo"]["alias"] = "Tester";
-        ((JObject)userInfo["statsInfo"]).Merge(new JObject
-        {
-            ["level"] = level, ["levelExperience"] = 60, ["softCurrency"] = coins, ["rewards"] = new JArray(),
-            ["lastRedeemedDailyReward"] = 1, ["firstDailyRewardDate"] = now, ["timePackRewardAvailableDate"] = now
-        }, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        var account = new JObject { ["userInfo"] = userInfo, ["sessions"] = new JArray("s1"), ["createdAt"] = now };
-        File.WriteAllText(Path.Combine(backend.AccountsDir, "1.json"), account.ToString());
-        PlayerPrefs.SetString("PHANTOM_COOKIE", "session=s1");
-        PlayerPrefs.SetInt("ARENA_NOTIFICATION_LAST_LEVEL", level);
-        backend.Start();
+        // A new account's total experience (none), not PlayedUserInfo's.
+        SeedAccount(PlayedUserInfo(new JObject { ["level"] = level, ["totalExperience"] = 0, ["levelExperience"] = 60, ["softCurrency"] = coins }), "s1");
         Time.timeScale = Speed;
-        SceneManager.LoadScene("Splash");
-        yield return Until(() => HomeOpen, "the home screen");
+        yield return Launch(() => HomeOpen, "the home screen");
     }
 
     /// <summary>Play on the home screen: the queue, the bot found, the match started.</summary>
@@ -378,15 +348,5 @@ public class OnlineMatchTests
         ExecuteEvents.Execute(card.gameObject, pointer, ExecuteEvents.dragHandler);
         ExecuteEvents.Execute(card.gameObject, pointer, ExecuteEvents.endDragHandler);
         return match.HasActions();
-    }
-
-    private static IEnumerator Until(Func<bool> done, string what, float seconds = 30f)
-    {
-        float end = Time.time + seconds;
-        while (!done())
-        {
-            Assert.IsTrue(Time.time < end, "Waited " + seconds + " s for " + what);
-            yield return null;
-        }
     }
 }
