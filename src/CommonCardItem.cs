@@ -1,8 +1,8 @@
 /*
  * A common card's cell in the Cards menu: its picture, level and collected cards against the
- * cards the next level needs; updateContainer shows when the card can be upgraded. Tapping the
- * cell (its Button) opens the card's info panel. The cell refreshes when it is shown and whenever
- * the user's cards change.
+ * cards the next level needs; updateContainer shows when the card can be upgraded. The cell's
+ * button calls ButtonClick_Open, which opens the card's info panel. The cell refreshes when it is
+ * shown and whenever the user's cards change.
  */
 using TMPro;
 using UnityEngine;
@@ -19,33 +19,6 @@ public class CommonCardItem : MonoBehaviour
 
     [System.NonSerialized]
     private ObsDictionary<CardType, CardInfo> boundCardInfos;
-    [System.NonSerialized]
-    private Button wiredButton;
-
-    void Awake()
-    {
-        WireButton();
-    }
-
-    void Start()
-    {
-        // A button added after this component is found here.
-        WireButton();
-    }
-
-    private void WireButton()
-    {
-        if (wiredButton != null)
-        {
-            return;
-        }
-
-        wiredButton = GetComponentInChildren<Button>(true);
-        if (wiredButton != null)
-        {
-            wiredButton.onClick.AddListener(ButtonClick_Open);
-        }
-    }
 
     void OnEnable()
     {

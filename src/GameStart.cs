@@ -108,7 +108,7 @@ public static class GameStart
         {
             var item = Add<CommonCardItem>(LayoutParent(menu.cardsViewController).gameObject, card.ToString());
             item.cardType = card;
-            Add<UnityEngine.UI.Button>(item.gameObject, "button");
+            Add<UnityEngine.UI.Button>(item.gameObject, "button").onClick.AddPersistentListener(item.ButtonClick_Open);
         }
         AddCardsLayout(menu.cardsViewController);
         FillLayout(root);
