@@ -104,7 +104,7 @@ public static class GameStart
         pack.commonCardRewardTemplate = Template(pack, "commonCardRewardTemplate", typeof(RewardCommonCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
         pack.specialCardRewardTemplate = Template(pack, "specialCardRewardTemplate", typeof(RewardSpecialCardItem), typeof(AnchoredPositionTransition), typeof(FadeTransition));
         AddPackLayout(pack);
-        foreach (CardType card in Singleton<InformationController>.Instance.GameData.CardDatas.Keys)
+        foreach (CardType card in Singleton<InformationController>.Instance.GameData.CardDatas.Keys.Concat(Enum.GetValues(typeof(CardType)).Cast<CardType>().Where(c => c.IsSpecial())))
         {
             var item = Add<CommonCardItem>(LayoutParent(menu.cardsViewController).gameObject, card.ToString());
             item.cardType = card;
@@ -113,6 +113,10 @@ public static class GameStart
         AddCardsLayout(menu.cardsViewController);
         FillLayout(root);
         AddMenuTutorialLayout(menu);
+        menu.cardInfoViewController.assignButton.onClick.AddPersistentListener(menu.cardInfoViewController.ButtonClick_Assign);
+        menu.dailyRewardViewController.collectButton.onClick.AddPersistentListener(menu.dailyRewardViewController.ButtonClick_Collect);
+        menu.homeViewController.prevArenaButton.onClick.AddPersistentListener(menu.homeViewController.ButtonClick_PrevArena);
+        menu.homeViewController.nextArenaButton.onClick.AddPersistentListener(menu.homeViewController.ButtonClick_NextArena);
 
         // The arenas of the home screen's carousel.
         var arenas = menu.homeViewController.arenaScrollRectSnap;
@@ -129,13 +133,14 @@ public static class GameStart
     }
 
     /// <summary>
-    /// The card info's upgrade button (greyed through its image) and the special cards deck on the
-    /// Cards screen, a slot per card the deck holds.
+    /// The card info's upgrade button (greyed through its image; the menu tutorial's too) and the
+    /// special cards deck on the Cards screen, a slot per card the deck holds.
     /// </summary>
     static void AddCardsLayout(CardsViewController cards)
     {
         var info = cards.menuViewController.cardInfoViewController;
         info.upgradeButton = (UnityEngine.UI.Button)Add(LayoutParent(info).gameObject, "upgradeButton", typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image));
+        cards.menuViewController.menuTutorialViewController.upgradeCardButton = info.upgradeButton;
         var deck = Add<SpecialDeckItem>(LayoutParent(cards).gameObject, "specialDeck");
         deck.slotLabels = new TMPro.TextMeshProUGUI[4];
         for (int i = 0; i < deck.slotLabels.Length; i++)
@@ -157,7 +162,7 @@ public static class GameStart
     }
 
     /// <summary>
-    /// What the menu tutorial looks up: its upgrade button is the card info's; the card info panel's
+    /// What the menu tutorial looks up: the card info panel's
     /// second child is the window with the card (the first, a backdrop, closes the panel); the Cards
     /// screen's second Toggle is the special cards tab. Each tutorial panel closes with its button.
     /// </summary>
@@ -165,7 +170,6 @@ public static class GameStart
     {
         var info = menu.cardInfoViewController;
         var tutorial = menu.menuTutorialViewController;
-        tutorial.upgradeCardButton = info.upgradeButton;
         info.upgradeButton.onClick.AddPersistentListener(info.ButtonClick_Upgrade);
         var window = Add<RectTransform>(info.panel.gameObject, "window").transform;
         foreach (Transform child in info.panel.transform.Cast<Transform>().ToList())
@@ -323,6 +327,13 @@ public static class GameStart
         match.luckChooserViewController.spinWheelHand.AddComponent<AnimationController>();
         match.luckChooserViewController.swipeDetector.scrollRect = match.luckChooserViewController.luckScrollRect;
         match.emoteButton.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(match.emoteViewController.Toggle);
+        var end = match.endGameViewController;
+        end.skipButtonGo.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(end.GoToMenu);
+        end.duplicateEarningsButtonGo.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(end.DuplicateEarnings);
+        end.backToMenuButtonGo.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(end.GoToMenu);
+        Add<UnityEngine.UI.Button>(end.losePanel.gameObject, "recoverCoinsButton").onClick.AddPersistentListener(end.RecoverCoins);
+        Add<UnityEngine.UI.Button>(end.losePanel.gameObject, "backToMenuButton").onClick.AddPersistentListener(end.GoToMenu);
+        Add<UnityEngine.UI.Button>(end.tiePanel.gameObject, "backToMenuButton").onClick.AddPersistentListener(end.GoToMenu);
         return match;
     }
 
@@ -384,6 +395,26 @@ public static class GameStart
     };
 
     /// <summary>
+    /// Layout fields that lie inside another of their component's (field, the one it lies in): the
+    /// object that the code shows and hides for them.
+    /// </summary>
+    static readonly System.Collections.Generic.Dictionary<string, string> Homes = new System.Collections.Generic.Dictionary<string, string>
+    {
+        { "winScoreLabel", "winPanel" }, { "winLevelBar", "winPanel" }, { "winCoinsContainer", "winPanel" }, { "winXpBoostRays", "winPanel" }, { "winXpBoostLabel", "winPanel" },
+        { "skipButtonGo", "winPanel" }, { "duplicateEarningsButtonGo", "winPanel" }, { "backToMenuButtonGo", "winPanel" }, { "winCoinsLabel", "winCoinsContainer" },
+        { "loseScoreLabel", "losePanel" }, { "loseLevelBar", "losePanel" }, { "loseXpBoostRays", "losePanel" }, { "loseXpBoostLabel", "losePanel" }, { "loseCoinsLabel", "losePanel" },
+        { "tieScoreLabel", "tiePanel" }, { "tieLevelBar", "tiePanel" }, { "tieXpBoostRays", "tiePanel" }, { "tieXpBoostLabel", "tiePanel" },
+        { "experienceAmountLabel", "experienceAmount" }, { "popupLabel", "popup" },
+        { "firstPlayerLabel", "startPanel" }, { "statusLabel", "statusPanel" }, { "turnLabel", "turnAnimation" }, { "topPopupLabel", "topPopup" },
+        { "localPlayedCardLabel", "localPlayedCardPanel" }, { "remotePlayedCardLabel", "remotePlayedCardPanel" },
+        { "localEmoteText", "localEmoteTextAnimation" }, { "enemyEmoteText", "enemyEmoteTextAnimation" },
+        { "modifierPositiveLabel", "modifierPositiveAnimation" }, { "modifierNegativeLabel", "modifierNegativeAnimation" },
+        { "cardLevelLabel", "cardLevelContainer" }, { "upgradeLabel", "upgradeButton" },
+        { "timeForNewPackLabel", "timePackNotAvailableGo" }, { "goalCountLabel", "goalPackAvailableGo" }, { "timeForNewGoalPackLabel", "goalPackNotAvailableGo" },
+        { "titleLabel", "levelUpLabelTransition" }, { "cardLabel", "cardLabelTransition" }, { "buttonLabels", "buttons" },
+    };
+
+    /// <summary>
     /// Gives every empty layout field of the game's components under root a blank object named
     /// after the field, with the component the field asks for, and fills those in turn. Panels
     /// (TransitionObservers) start closed. Controllers are set by the scene code, not here.
@@ -427,6 +458,31 @@ public static class GameStart
                 }
             }
         }
+        foreach (var home in Homes)
+        {
+            var field = component.GetType().GetField(home.Key);
+            var container = component.GetType().GetField(home.Value);
+            if (field != null && container != null)
+            {
+                MoveInto(field.GetValue(component), container.GetValue(component));
+            }
+        }
+    }
+
+    /// <summary>Puts a layout object (or each of an array) inside the container (or the one of the same index).</summary>
+    static void MoveInto(object item, object container)
+    {
+        var items = item as Array;
+        if (items != null)
+        {
+            for (int i = 0; i < items.Length && i < ((Array)container).Length; i++)
+            {
+                MoveInto(items.GetValue(i), ((Array)container).GetValue(i));
+            }
+            return;
+        }
+        var child = item is GameObject ? ((GameObject)item).transform : ((Component)item).transform;
+        child.SetParent(container is GameObject ? ((GameObject)container).transform : ((Component)container).transform, false);
     }
 
     static bool IsLayout(Type type)
@@ -440,18 +496,15 @@ public static class GameStart
     }
 
     /// <summary>
-    /// Where a component's layout goes: a menu screen's (or popup's) layout lies in its panel, so
-    /// that it shows and hides with it; the match view keeps its layout beside its panels.
+    /// Where a component's layout goes: a screen's (or popup's) layout lies in its panel, so that
+    /// it shows and hides with it.
     /// </summary>
     static Transform LayoutParent(Component owner)
     {
         var field = owner.GetType().GetField("panel");
-        for (var t = owner.transform; t != null; t = t.parent)
+        if (field == null || field.FieldType != typeof(TransitionObserver))
         {
-            if (field == null || field.FieldType != typeof(TransitionObserver) || t.GetComponent<MatchViewController>() != null)
-            {
-                return owner.transform;
-            }
+            return owner.transform;
         }
         if (field.GetValue(owner) as TransitionObserver == null)
         {

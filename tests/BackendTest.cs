@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -68,6 +70,13 @@ public abstract class BackendTest
     {
         var alert = AlertViewController.Instance;
         return alert != null && alert.panel.state == TransitionState.OPEN && alert.messageLabel.text == text;
+    }
+
+    /// <summary>A tap on the child of that name (or the object itself) of a component's object.</summary>
+    protected static void Click(Component owner, string child)
+    {
+        var target = child == null ? owner.transform : owner.GetComponentsInChildren<Transform>(true).First(t => t.name == child);
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
     /// <summary>The clock the waits count on.</summary>

@@ -71,11 +71,17 @@ public class CardsProfileTests : BackendTest
         menu.footerViewController.OpenSection(FooterSection.CARDS);
         var deck = menu.cardsViewController.GetComponentInChildren<SpecialDeckItem>(true);
 
-        menu.cardsViewController.OpenCardInfo(CardType.FOUL);
-        Assert.IsFalse(menu.cardInfoViewController.assignButton.gameObject.activeSelf);
-        menu.cardsViewController.OpenCardInfo(CardType.CANITO);
-        Assert.IsTrue(menu.cardInfoViewController.assignButton.gameObject.activeSelf);
-        menu.cardInfoViewController.ButtonClick_Assign();
+        // A special card's cell opens its info, without the level and upgrade of the common card
+        // opened before; an owned one not in the deck is assigned with its button.
+        var info = menu.cardInfoViewController;
+        Click(Cell(CardType.PASE), "button");
+        Click(Cell(CardType.FOUL), "button");
+        Assert.AreEqual(Text(LocKey.FOUL), info.cardNameLabel.text);
+        Assert.IsFalse(info.assignButton.gameObject.activeSelf);
+        Assert.IsFalse(info.cardLevelLabel.isActiveAndEnabled || info.upgradeLabel.isActiveAndEnabled);
+        Click(Cell(CardType.CANITO), "button");
+        Assert.IsTrue(info.assignButton.gameObject.activeSelf);
+        Click(info.assignButton, null);
         Assert.AreEqual(TransitionState.CLOSING, menu.cardInfoViewController.panel.state);
         yield return null;
         Assert.AreEqual(Text(LocKey.CANITO), deck.slotLabels[2].text);

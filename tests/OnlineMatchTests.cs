@@ -191,6 +191,8 @@ public class OnlineMatchTests : BackendTest
         yield return Until(() => HomeOpen, "the home screen");
         Assert.AreEqual(400, Stats.softCurrency.Value);
         Assert.AreEqual(1, backend.Logged("CLAIM_AD_REWARD -> 200 (+100 coins)"));
+        yield return Until(() => end.winPanel.state == TransitionState.CLOSE, "the win screen closed");
+        Assert.IsFalse(end.winCoinsLabel.isActiveAndEnabled || end.winLevelBar.isActiveAndEnabled, "the win screen's texts hide with it");
     }
 
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]

@@ -207,13 +207,6 @@ public class TutorialTests : BackendTest
         ExecuteEvents.Execute(card, pointer, ExecuteEvents.endDragHandler);
     }
 
-    /// <summary>A tap on the child of that name (or the object itself) of a component's object.</summary>
-    private static void Click(Component owner, string child)
-    {
-        var target = child == null ? owner.transform : owner.GetComponentsInChildren<Transform>(true).First(t => t.name == child);
-        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     private static void ClosePanel(TransitionObserver panel)
     {
         Click(panel, "closeButton");

@@ -17,7 +17,8 @@ namespace UnityEngine
     {
         private const string Help =
             "help                              this list\n" +
-            "show                              the texts of the active labels, by object path\n" +
+            "show                              the texts of the active labels and the shown buttons, by object path\n" +
+            "tap <object path>                 taps the shown button (or toggle) of that path, as show prints it\n" +
             "tap <Type>.<Method> [args]        calls a public method on the live object of that type (as its button would)\n" +
             "drag <card object> normal|upsidedown   drags a hand card onto that drop zone\n" +
             "swipe                             a swipe on the luck wheel\n" +
@@ -84,11 +85,18 @@ namespace UnityEngine
                     Console.WriteLine(Help);
                     break;
                 case "show":
-                    foreach (TMPro.TMP_Text label in Object.FindObjectsOfType<TMPro.TMP_Text>())
+                    foreach (UIBehaviour shown in Object.FindObjectsOfType<UIBehaviour>().Where(b => b.enabled))
                     {
-                        if (label.enabled && !string.IsNullOrEmpty(label.text))
+                        TMPro.TMP_Text label = shown as TMPro.TMP_Text;
+                        UnityEngine.UI.Toggle toggle = shown as UnityEngine.UI.Toggle;
+                        if (label != null && !string.IsNullOrEmpty(label.text))
                         {
                             Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+                        }
+                        else if (shown is UnityEngine.UI.Selectable && shown is IPointerClickHandler)
+                        {
+                            Console.WriteLine(PathOf(shown.transform) + " [" + (toggle == null ? "button" : toggle.isOn ? "toggle, on" : "toggle")
+                                + (((UnityEngine.UI.Selectable)shown).interactable ? "" : ", not interactable") + "]");
                         }
                     }
                     break;
@@ -124,11 +132,21 @@ namespace UnityEngine
 
         private static void Tap(string[] words)
         {
-            string target = Need(words, 2, "tap <Type>.<Method> [args]")[1];
+            string target = Need(words, 2, "tap <object path> | <Type>.<Method> [args]")[1];
+            UnityEngine.UI.Selectable tapped = Object.FindObjectsOfType<UnityEngine.UI.Selectable>()
+                .FirstOrDefault(b => b.enabled && b is IPointerClickHandler && PathOf(b.transform) == target);
+            if (tapped != null && words.Length == 2)
+            {
+                // A tap on the button: every listener it has runs, the ones added at run time too.
+                bool wasInteractable = tapped.interactable;
+                ExecuteEvents.Execute(tapped.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                Console.WriteLine("> " + target + (wasInteractable ? "" : ": the button is not interactable"));
+                return;
+            }
             int dot = target.LastIndexOf('.');
             if (dot <= 0)
             {
-                throw new ArgumentException("use tap <Type>.<Method>");
+                throw new ArgumentException(target.Contains('/') ? "no shown button " + target : "use tap <object path> | <Type>.<Method>");
             }
             Object live = FindLive(target.Substring(0, dot));
             if (live == null)
@@ -151,11 +169,13 @@ namespace UnityEngine
                 .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.onClick.listeners.Any(d => d.Target == (object)live && d.Method == method));
             if (button != null)
             {
-                if (button.interactable)
+                // What the button was before the click (a handler may disable it).
+                bool interactable = button.interactable;
+                if (interactable)
                 {
                     button.onClick.Invoke();
                 }
-                Console.WriteLine("> " + target + (button.interactable ? "" : ": the button is not interactable"));
+                Console.WriteLine("> " + target + (interactable ? "" : ": the button is not interactable"));
                 return;
             }
             ParameterInfo[] parameters = method.GetParameters();
