@@ -79,6 +79,17 @@ public abstract class BackendTest
         ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
+    /// <summary>A hand card dragged onto a drop zone through the EventSystem's drag handlers.</summary>
+    protected static void Drag(GameObject card, GameObject zone)
+    {
+        var pointer = new PointerEventData(EventSystem.current) { position = card.transform.position, pointerDrag = card };
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.beginDragHandler);
+        pointer.dragging = true;
+        pointer.position = zone.transform.position;
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.dragHandler);
+        ExecuteEvents.Execute(card, pointer, ExecuteEvents.endDragHandler);
+    }
+
     /// <summary>The clock the waits count on.</summary>
     protected virtual float Clock => Time.time;
 

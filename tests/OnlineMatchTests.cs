@@ -5,7 +5,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.TestTools;
 using WebSocketEvents;
 
@@ -343,12 +342,7 @@ public class OnlineMatchTests : BackendTest
         {
             return false;
         }
-        var pointer = new PointerEventData(EventSystem.current) { position = card.transform.position, pointerDrag = card.gameObject };
-        ExecuteEvents.Execute(card.gameObject, pointer, ExecuteEvents.beginDragHandler);
-        pointer.dragging = true;
-        pointer.position = view.cardDropZoneNormal.transform.position;
-        ExecuteEvents.Execute(card.gameObject, pointer, ExecuteEvents.dragHandler);
-        ExecuteEvents.Execute(card.gameObject, pointer, ExecuteEvents.endDragHandler);
+        Drag(card.gameObject, view.cardDropZoneNormal);
         return match.HasActions();
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.TestTools;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -194,17 +193,6 @@ public class TutorialTests : BackendTest
             Drag((card ?? usable[0]).gameObject, card != null ? view.cardDropZoneNormal : view.cardDropZoneUpsideDown);
             Assert.IsTrue(match.HasActions(), "the drag played the card");
         }
-    }
-
-    /// <summary>A hand card dragged onto a drop zone through the EventSystem's drag handlers.</summary>
-    private static void Drag(GameObject card, GameObject zone)
-    {
-        var pointer = new PointerEventData(EventSystem.current) { position = card.transform.position, pointerDrag = card };
-        ExecuteEvents.Execute(card, pointer, ExecuteEvents.beginDragHandler);
-        pointer.dragging = true;
-        pointer.position = zone.transform.position;
-        ExecuteEvents.Execute(card, pointer, ExecuteEvents.dragHandler);
-        ExecuteEvents.Execute(card, pointer, ExecuteEvents.endDragHandler);
     }
 
     private static void ClosePanel(TransitionObserver panel)
