@@ -113,6 +113,7 @@ public static class GameStart
         AddCardsLayout(menu.cardsViewController);
         FillLayout(root);
         AddMenuTutorialLayout(menu);
+        AddEmoteButtons(menu.matchViewController.emoteViewController);
         menu.cardInfoViewController.assignButton.onClick.AddPersistentListener(menu.cardInfoViewController.ButtonClick_Assign);
         menu.dailyRewardViewController.collectButton.onClick.AddPersistentListener(menu.dailyRewardViewController.ButtonClick_Collect);
         menu.homeViewController.prevArenaButton.onClick.AddPersistentListener(menu.homeViewController.ButtonClick_PrevArena);
@@ -198,6 +199,24 @@ public static class GameStart
             var button = Add<UnityEngine.UI.Button>(panel.gameObject, "closeButton");
             button.onClick.AddPersistentListener(panel.Close);
             button.onClick.AddPersistentListener(tutorial.ButtonClick_PanelClose);
+        }
+    }
+
+    /// <summary>
+    /// The emote picker's buttons, one per emote, a picture emote's with the image of its picture;
+    /// they wake when the picker first opens, as in the game, so the user's picture id is there.
+    /// Made after the layout is filled: a text emote's button has no image.
+    /// </summary>
+    static void AddEmoteButtons(EmoteViewController emotes)
+    {
+        foreach (EmoteType emote in Enum.GetValues(typeof(EmoteType)))
+        {
+            var button = Add<EmoteButton>(emotes.panel.gameObject, emote.ToString());
+            button.emoteType = emote;
+            if (emote.IsImageEmote())
+            {
+                button.emoteImage = button.gameObject.AddComponent<UnityEngine.UI.Image>();
+            }
         }
     }
 

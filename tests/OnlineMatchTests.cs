@@ -58,7 +58,8 @@ public class OnlineMatchTests : BackendTest
             played = played || PlayOwnTurn();
             if (!emoted && match.HasMatchStarted())
             {
-                view.emoteViewController.SendEmote(EmoteType.GOOD_LUCK);
+                Click(view, "emoteButton");
+                Click(view.emoteViewController.panel, "GOOD_LUCK");
                 emoted = true;
             }
             secondHalf = secondHalf || match.IsSecondTime;
