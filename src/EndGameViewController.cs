@@ -284,7 +284,7 @@ public class EndGameViewController : MonoBehaviour
 						{
 							Singleton<InformationController>.Instance.UserInfo.statsInfo.softCurrency.Value += coinsGained * -1;
 							// The loss label counts from its current "-fee" text up to 0.
-							Timing.RunCoroutine(_ShowDuplicateEarningsRewards(loseCoinsLabel, coinsGained * -1));
+							coroutine = Timing.RunCoroutine(_ShowDuplicateEarningsRewards(loseCoinsLabel, coinsGained * -1));
 						}
 						else
 						{
@@ -319,7 +319,7 @@ public class EndGameViewController : MonoBehaviour
 						{
 							Singleton<InformationController>.Instance.UserInfo.statsInfo.softCurrency.Value += coinsGained;
 							// Adds the win amount again, so the label ends at double.
-							Timing.RunCoroutine(_ShowDuplicateEarningsRewards(winCoinsLabel, coinsGained));
+							coroutine = Timing.RunCoroutine(_ShowDuplicateEarningsRewards(winCoinsLabel, coinsGained));
 						}
 						else
 						{

@@ -12,6 +12,12 @@ public class FocusController : Singleton<FocusController>
         SceneManager.sceneLoaded += SceneLoaded;
     }
 
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        SceneManager.sceneLoaded -= SceneLoaded;
+    }
+
     private void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {
         if(loadSceneMode == LoadSceneMode.Single)

@@ -172,10 +172,11 @@ public class HeadlineViewController : MonoBehaviour
 			letter.GetComponent<Canvas>().sortingOrder = 100 - i;
 		}
 
-		// Reveals the letters 0.08 seconds apart.
-		foreach (var letter in letters)
+		// Reveals the letters 0.08 seconds apart. Counted afresh each time, so a Close that empties
+		// the list meanwhile ends the reveal.
+		for (int i = 0; i < letters.Count; i++)
 		{
-			letter.GetComponent<TransitionObserver>().Open();
+			letters[i].GetComponent<TransitionObserver>().Open();
 			yield return Timing.WaitForSeconds(0.08f);
 		}
 

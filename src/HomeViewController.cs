@@ -41,6 +41,16 @@ public class HomeViewController : Panel
 		arenaScrollRectSnap.OnCurrentItemChange += OnChange_SelectedArena;
 	}
 
+	private void OnDestroy()
+	{
+		if (Singleton<InformationController>.Instance != null && Singleton<InformationController>.Instance.Initialized)
+		{
+			AccountInfo accountInfo = Singleton<InformationController>.Instance.UserInfo.accountInfo;
+			accountInfo.alias.OnValueChanged -= OnChange_Alias;
+			accountInfo.pictureId.OnValueChanged -= OnChange_Picture;
+		}
+	}
+
 	public override void Open()
 	{
 		base.Open(); 

@@ -198,6 +198,9 @@ public class MatchViewController: Singleton<MatchViewController>, INavigatable
 			endGameAudioSource = null;
 		}
 
+		StopHeartbeat();
+		StopCountdown();
+
 		if(stadiumAmbientAudioSource != null)
 		{
 			stadiumAmbientAudioSource.Stop();
@@ -655,7 +658,7 @@ public class MatchViewController: Singleton<MatchViewController>, INavigatable
 		{
 			// Count times
 
-			remainingTurnTime -= Time.deltaTime;
+			remainingTurnTime = Mathf.Max(0f, remainingTurnTime - Time.deltaTime);
 			timerLabel.text = string.Format("{0:00}:{1:00}", Mathf.FloorToInt(remainingTurnTime / 60), Mathf.FloorToInt(remainingTurnTime % 60));
 
 			if(remainingTurnTime <= 0)

@@ -125,7 +125,7 @@ public class MatchmakingViewController : Panel
 		}
 		else if (result == MatchmakingResult.MATCH_STARTED)
 		{
-			ClosePanel(false);
+			ClosePanel(true);
 			menuViewController.matchViewController.Open(matchId, matchInfo, false, false);
 			AnalyticsManager.LogEvent("StartedMatch", new Dictionary<string, object>()
 			{

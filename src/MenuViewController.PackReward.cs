@@ -82,7 +82,7 @@ public class PackRewardViewController : Panel
         }
         book.transform.SetSiblingIndex(goldBookTemplate.transform.GetSiblingIndex() + 1);
         book.gameObject.SetActive(true);
-        var tutorialReward = packType.Equals(PackType.TIME) || packType.Equals(PackType.PLATINUM_LEVEL_UP);
+        var tutorialReward = packType.Equals(PackType.TUTORIAL) || packType.Equals(PackType.PLATINUM_LEVEL_UP);
 
         if (tutorialReward)
         {
@@ -105,7 +105,7 @@ public class PackRewardViewController : Panel
                 book.interactable = true;
 
                 book.Init();
-                Timing.RunCoroutine(_ShowSwipe());
+                Timing.RunCoroutine(_ShowSwipe(), OPEN_PACK_COROUTINE);
             }
         });
 
@@ -196,6 +196,7 @@ public class PackRewardViewController : Panel
                 break;
 
             default:
+                packRewardData = null;
                 OpenPanel(packType);
                 UserInfo userInfo = Singleton<InformationController>.Instance.UserInfo;
                 Phantom.UserService.ConsumePack(packType, (UserServiceResult result, ConsumePackResponseData responseData) =>

@@ -29,6 +29,16 @@ public class ProfileViewController : Panel
         OnChange_Picture(accountInfo.pictureId.Value, 0);
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<InformationController>.Instance != null && Singleton<InformationController>.Instance.Initialized)
+        {
+            AccountInfo accountInfo = Singleton<InformationController>.Instance.UserInfo.accountInfo;
+            accountInfo.alias.OnValueChanged -= OnChange_Alias;
+            accountInfo.pictureId.OnValueChanged -= OnChange_Picture;
+        }
+    }
+
     void OnChange_Alias(string newAlias, string oldAlias)
     {
         userAliasInputField.text = newAlias;

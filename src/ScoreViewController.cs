@@ -211,7 +211,7 @@ public class ScoreViewController : MonoBehaviour
             return;
         }
 
-        if (Random.value < Singleton<InformationController>.Instance.GameData.AiEmoteProbability)
+        if (Random.value >= Singleton<InformationController>.Instance.GameData.AiEmoteProbability)
         {
             return;
         }

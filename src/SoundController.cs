@@ -63,7 +63,8 @@ public class SoundController : Singleton<SoundController>
 	    
 	    foreach (var source in sources)
 	    {
-		    source.volume = SfxVolume;
+		    SoundProperties properties = sounds.Values.FirstOrDefault(x => x != null && x.clips.Contains(source.clip));
+		    source.volume = SfxVolume * (properties != null ? properties.volume : 1f);
 	    }
     }
 }

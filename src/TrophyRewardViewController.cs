@@ -30,7 +30,7 @@ public class TrophyRewardViewController : MonoBehaviour
         int finalTrophyValue = Singleton<InformationController>.Instance.UserInfo.statsInfo.hardCurrency.Value + amount;
         // Example: amount 47 over 20 items gives stepAmount 2 and reminder 7, which is added once
         // all items are done.
-        int stepAmount = amount / itemCount;
+        int stepAmount = itemCount > 0 ? amount / itemCount : 0;
         int reminder = amount - stepAmount * itemCount;
         List<RewardTrophy> trophyItems = new List<RewardTrophy>();
 

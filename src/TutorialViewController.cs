@@ -261,6 +261,7 @@ public class TutorialViewController : Singleton<TutorialViewController>
 
     private void Skip()
     {
+        Timing.KillCoroutines(coroutineHandle);
         halfTimePanel.Close();
         EndTutorialMatch(true);
     }

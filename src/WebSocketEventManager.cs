@@ -52,7 +52,7 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 	private readonly List<Message> messageQueue = new List<Message>();
 
 	/// <summary>
-	/// Guards messageQueue, lastReceivedMessageId and id numbering, which the socket's receive
+	/// Guards messageQueue, session, lastReceivedMessageId and id numbering, which the socket's receive
 	/// callback and Update both use.
 	/// </summary>
 	private readonly object lockObject = new object();
@@ -191,11 +191,6 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 				}
 				else
 				{
-					if (message is InitialDataMessage)
-					{
-						OnInitialDataMessage((InitialDataMessage)message);
-					}
-
 					OnMessageReceivedEvent.Invoke(message);
 				}
 			}
@@ -351,6 +346,12 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 
 			lock (lockObject)
 			{
+				// A new session's INITIAL_DATA restarts the numbering before its own id is checked.
+				if (message is InitialDataMessage)
+				{
+					OnInitialDataMessage((InitialDataMessage)message);
+				}
+
 				// Messages with id 0 or below skip the ordering check. Example: with last id 7,
 				// ids 5 and 7 are dropped, while 8 is queued and becomes the new last id.
 				if (message.messageId > 0)

@@ -102,6 +102,12 @@ public sealed class BackendProcess : IDisposable
         process = null;
     }
 
+    /// <summary>Halts (true) or resumes the server process: meanwhile its sockets stay open and unanswered.</summary>
+    public void Pause(bool paused)
+    {
+        Process.Start("kill", new[] { paused ? "-STOP" : "-CONT", process.Id.ToString() }).WaitForExit();
+    }
+
     public void Dispose()
     {
         Stop();

@@ -90,6 +90,34 @@ public class EconomyTests : BackendTest
         Assert.IsTrue(User.HasNewCards && Menu.footerViewController.cardsBubble.activeSelf, "the cards bubble");
     }
 
+    /// <summary>
+    /// The next pack's book is flipped before the server has answered for that pack: it waits for its own
+    /// rewards instead of showing the previous pack's again.
+    /// </summary>
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator ChainedPackFlippedBeforeTheServerAnswersShowsItsOwnRewards()
+    {
+        yield return StartGame(new JObject { ["rewards"] = new JArray("PLATINUM_SHOP", "SILVER_SHOP") }, () => LiveBook != null);
+        var pack = Menu.packRewardViewController;
+        var book = LiveBook;
+        book.Flip();
+        yield return Until(() => book == null && User.statsInfo.rewards.Count == 1, "the first pack");
+        // The second pack asks a server that does not answer yet.
+        backend.Pause(true);
+        yield return Until(() => LiveBook != null, "the second pack's book", each: pack.ButtonClick_Skip);
+        book = LiveBook;
+        book.Flip();
+        yield return Until(() => book == null, "the second book to open");
+        float resume = Clock + 0.5f;
+        yield return Until(() => Clock > resume, "half a second", each: pack.ButtonClick_Skip);
+        backend.Pause(false);
+        yield return Until(() => HomeOpen, "the home screen", each: pack.ButtonClick_Skip);
+
+        Assert.AreEqual(2, backend.Logged("CONSUME_PACK"));
+        CollectionAssert.IsEmpty(User.statsInfo.rewards);
+        AssertSameAsStored();
+    }
+
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator ArenaNotificationThenTheDailyRewardOfTheStreakIsCollected()
     {
@@ -110,6 +138,22 @@ public class EconomyTests : BackendTest
         Assert.AreEqual(3, User.statsInfo.lastRedeemedDailyReward);
         Assert.AreEqual(first, User.statsInfo.firstDailyRewardDate);
         Assert.AreEqual(12, User.statsInfo.hardCurrency.Value);
+        AssertSameAsStored();
+    }
+
+    /// <summary>A daily reward of no trophies is collected too: the reward closes with nothing to fly.</summary>
+    [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
+    public IEnumerator DailyRewardOfNoTrophiesIsCollected()
+    {
+        var game = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "GameData.json")));
+        game["dailyRewards"]["3"]["amount"] = 0;
+        File.WriteAllText(Path.Combine(backend.DataDir, "GameData.json"), game.ToString());
+        yield return StartGame(new JObject { ["lastRedeemedDailyReward"] = 2, ["firstDailyRewardDate"] = now - 49 * Hour }, () => IsOpen(Menu.dailyRewardViewController));
+
+        Menu.dailyRewardViewController.ButtonClick_Collect();
+        yield return Until(() => !IsOpen(Menu.dailyRewardViewController), "the daily reward to close");
+        Assert.AreEqual(3, User.statsInfo.lastRedeemedDailyReward);
+        Assert.AreEqual(7, User.statsInfo.hardCurrency.Value);
         AssertSameAsStored();
     }
 

@@ -325,6 +325,9 @@ public class OnlineMatchTests : BackendTest
         Assert.AreEqual("Tester", menu.matchmakingViewController.localPlayer.aliasLabel.text);
         yield return Until(() => MatchViewController.Instance.Match != null && MatchViewController.Instance.Match.HasMatchStarted(), "the match");
         Assert.AreNotEqual(TransitionState.OPEN, menu.matchmakingViewController.panel.state);
+        // The header closes for the match, and the footer stays closed.
+        yield return Until(() => menu.headerViewController.panel.state == TransitionState.CLOSE, "the header to close");
+        Assert.AreEqual(TransitionState.CLOSE, menu.footerViewController.panel.state);
     }
 
     /// <summary>On the user's turn, drags a playable hand card onto the normal drop zone; true if played.</summary>

@@ -114,6 +114,7 @@ public class StartTests : BackendTest
         yield return Launch(() => HomeOpen, "the home screen");
         int initialData = 0;
         WebSocketEventManager.Instance.OnMessageReceivedEvent.AddListener(message => initialData += message is InitialDataMessage ? 1 : 0);
+        int deck = User.specialCardsDeck.Count;
 
         // The server goes away: the pings go unanswered (game time runs faster meanwhile).
         backend.Stop();
@@ -126,6 +127,8 @@ public class StartTests : BackendTest
         Time.timeScale = 1f;
         Assert.IsTrue(HomeOpen);
         Assert.AreEqual(2, backend.Logged("INITIAL_DATA sent"));
+        // The lists of the user's information are read afresh, not added to.
+        Assert.AreEqual(deck, User.specialCardsDeck.Count);
     }
 
     private static string AlertButtonKey(int index)

@@ -91,12 +91,14 @@ namespace Phantom
                 if (attempt > MaxDownloadTries)
                 {
                     Debug.Log("failed to fetch image: " + www.error);
+                    www.Dispose();
                     callback(defaultSprite);
                     yield break;
                 }
 
                 attempt++;
 
+                if (www != null) www.Dispose();
                 www = new WWW(url);
                 // Yielding the WWW suspends the coroutine until that download finishes, so
                 // attempts run one after another with no delay between them.
@@ -109,6 +111,7 @@ namespace Phantom
             }
 
             texture = www.texture;
+            www.Dispose();
 
             // post processing
             if (cropToSquare)

@@ -443,10 +443,11 @@ namespace Phantom
             }
             else if (responseCode == 400 || responseCode == 404)
             {
-                // Here the reply's message text names the enum member. Enum.Parse is
-                // case-sensitive by default, accepts a numeric string as a cast value, and throws
-                // ArgumentException if the text names no member.
-                return (UserServiceResult)Enum.Parse(typeof(UserServiceResult), message);
+                // Here the reply's message text names the enum member. Enum.TryParse is
+                // case-sensitive by default and accepts a numeric string as a cast value; a text
+                // that names no member is an unknown error.
+                UserServiceResult result;
+                return Enum.TryParse(message, out result) ? result : UserServiceResult.UNKNOWN_ERROR;
             }
 
             return UserServiceResult.UNKNOWN_ERROR;

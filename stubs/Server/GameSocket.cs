@@ -10,10 +10,10 @@ namespace StandInServer
     /// <summary>
     /// One client connection. The handshake must carry the cookie "session" of a stored account,
     /// else it is refused (400) and the client keeps retrying. After the open the server sends
-    /// INITIAL_DATA (messageId 0) with the account's numbering session, which lasts as long as the
-    /// server runs: a reconnect goes on with the same session and the next positive messageIds,
-    /// while a new server gives a new session, so the client restarts its de-duplication. Ids stay
-    /// above the lastReceivedMessageId that the client's frames carry.
+    /// INITIAL_DATA, numbered as every frame, with the account's numbering session, which lasts as
+    /// long as the server runs: a reconnect goes on with the same session and the next messageIds,
+    /// while a new server gives a new session whose ids start at 1 again, so the client restarts
+    /// its de-duplication. Ids stay above the lastReceivedMessageId that the client's frames carry.
     /// PING gets PONG; every other frame goes to MessageHandlers, and a request's reply goes out
     /// as SERVER_RESPONSE with requestMessageId = the request's messageId.
     /// </summary>
@@ -119,7 +119,7 @@ namespace StandInServer
                 ["userInfoJson"] = userInfoJson,
                 ["gameDataJson"] = gameDataJson
             });
-            if (!SendFrame(initialData, numbered: false))
+            if (!SendFrame(initialData))
             {
                 return;
             }
@@ -237,7 +237,7 @@ namespace StandInServer
         }
 
         /// <summary>Numbers and sends a frame; false if the connection is not open.</summary>
-        public bool SendFrame(JObject frame, bool numbered = true)
+        public bool SendFrame(JObject frame)
         {
             lock (sendLock)
             {
@@ -247,7 +247,7 @@ namespace StandInServer
                 }
                 lock (numbering)
                 {
-                    frame["messageId"] = numbered ? numbering.NextId++ : 0;
+                    frame["messageId"] = numbering.NextId++;
                 }
                 frame["lastReceivedMessageId"] = Interlocked.Read(ref lastClientMessageId);
                 Send(frame.ToString(Formatting.None));
