@@ -153,6 +153,15 @@ public abstract class BackendTest
         }
     }
 
+    /// <summary>Changes one of the server's data files in its data folder (starting from the shipped one).</summary>
+    protected void ChangeDataFile(string name, Action<JObject> change)
+    {
+        string file = Path.Combine(backend.DataDir, name);
+        var data = JObject.Parse(File.ReadAllText(File.Exists(file) ? file : Path.Combine(BackendProcess.ContentDir, name)));
+        change(data);
+        File.WriteAllText(file, data.ToString());
+    }
+
     /// <summary>Whether the server can write the accounts folder (when not, each change answers 500).</summary>
     protected void StorageWorks(bool works)
     {

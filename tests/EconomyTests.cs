@@ -145,9 +145,7 @@ public class EconomyTests : BackendTest
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator DailyRewardOfNoTrophiesIsCollected()
     {
-        var game = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "GameData.json")));
-        game["dailyRewards"]["3"]["amount"] = 0;
-        File.WriteAllText(Path.Combine(backend.DataDir, "GameData.json"), game.ToString());
+        ChangeDataFile("GameData.json", game => game["dailyRewards"]["3"]["amount"] = 0);
         yield return StartGame(new JObject { ["lastRedeemedDailyReward"] = 2, ["firstDailyRewardDate"] = now - 49 * Hour }, () => IsOpen(Menu.dailyRewardViewController));
 
         Menu.dailyRewardViewController.ButtonClick_Collect();

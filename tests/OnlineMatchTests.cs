@@ -23,11 +23,12 @@ public class OnlineMatchTests : BackendTest
     [SetUp]
     public void ShortTurnsAndQuickSearch()
     {
-        var game = JObject.Parse(File.ReadAllText(Path.Combine(BackendProcess.ContentDir, "GameData.json")));
-        game["turnDuration"] = 3;
-        game["quickTurnDuration"] = 3;
-        File.WriteAllText(Path.Combine(backend.DataDir, "GameData.json"), game.ToString());
-        Matches(m =>
+        ChangeDataFile("GameData.json", game =>
+        {
+            game["turnDuration"] = 3;
+            game["quickTurnDuration"] = 3;
+        });
+        ChangeDataFile("Matches.json", m =>
         {
             m["opponentSearchSeconds"] = 0.3;
             m["clockRate"] = Speed;
@@ -85,7 +86,7 @@ public class OnlineMatchTests : BackendTest
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator CancelLeavesTheQueue()
     {
-        Matches(m => m["opponentSearchSeconds"] = 30);
+        ChangeDataFile("Matches.json", m => m["opponentSearchSeconds"] = 30);
         yield return Home(level: 3, coins: 250);
         var matchmaking = Menu.matchmakingViewController;
         Menu.homeViewController.ButtonClick_Play();
@@ -129,7 +130,7 @@ public class OnlineMatchTests : BackendTest
     [UnityTest(MaxFrames = MaxFrames, RealTime = true)]
     public IEnumerator NoReadyInTimeFailsTheMatchStart()
     {
-        Matches(m => m["readyTimeoutSeconds"] = 0.1);
+        ChangeDataFile("Matches.json", m => m["readyTimeoutSeconds"] = 0.1);
         yield return Home(level: 3, coins: 250);
         Menu.homeViewController.ButtonClick_Play();
         yield return Until(() => AlertShows(LocKey.MATCH_FAILED_TO_START), "the failed start alert");
@@ -272,14 +273,6 @@ public class OnlineMatchTests : BackendTest
             var end = MatchViewController.Instance.endGameViewController;
             return new[] { end.winPanel, end.losePanel, end.tiePanel }.Any(p => p.state == TransitionState.OPEN);
         }
-    }
-
-    private void Matches(Action<JObject> change)
-    {
-        string file = Path.Combine(backend.DataDir, "Matches.json");
-        var settings = JObject.Parse(File.ReadAllText(File.Exists(file) ? file : Path.Combine(BackendProcess.ContentDir, "Matches.json")));
-        change(settings);
-        File.WriteAllText(file, settings.ToString());
     }
 
     /// <summary>A match in the MatchTest scene (no backend) with these scores.</summary>
