@@ -68,9 +68,9 @@ public class CardInfoViewController : Panel
         {
             cardInfo = userInfo.cardInfos[type];
             CardData data = Singleton<InformationController>.Instance.GameData.CardDatas[type];
-            int currentAttack = data.MinPower + cardInfo.level - 1;
-            int currentDefense = data.MaxPower + cardInfo.level - 1;
-            valueLabel.text = Localization.FixArabic(string.Format(Localization.LocalizeKey(LocKey.CARD_UPGRADE_VALUE), currentAttack, currentDefense, currentAttack + 1, currentDefense + 1));
+            int currentMinPower = data.MinPower + cardInfo.level - 1;
+            int currentMaxPower = data.MaxPower + cardInfo.level - 1;
+            valueLabel.text = Localization.FixArabic(string.Format(Localization.LocalizeKey(LocKey.CARD_UPGRADE_VALUE), currentMinPower, currentMaxPower, currentMinPower + 1, currentMaxPower + 1));
 
             cardLevelContainer.SetActive(true);
             cardLevelLabel.text = cardInfo.level.ToString();

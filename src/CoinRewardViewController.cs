@@ -25,7 +25,7 @@ public class CoinRewardViewController : MonoBehaviour
         int finalCoinValue = Singleton<InformationController>.Instance.UserInfo.statsInfo.softCurrency.Value + amount;
         
         int stepAmount = amount / itemCount;
-        int reminder = amount - (stepAmount * itemCount);
+        int remainder = amount - (stepAmount * itemCount);
         List<RewardCoin> coinItems = new List<RewardCoin>();
         for (int i = 0; i < itemCount; i++)
         {
@@ -62,7 +62,7 @@ public class CoinRewardViewController : MonoBehaviour
         }
         else
         {
-            Singleton<InformationController>.Instance.UserInfo.statsInfo.softCurrency.Value += reminder;
+            Singleton<InformationController>.Instance.UserInfo.statsInfo.softCurrency.Value += remainder;
         }
         
         foreach (RewardCoin coinReward in coinItems)

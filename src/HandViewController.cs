@@ -53,7 +53,7 @@ public class HandViewController : MonoBehaviour {
 
 	#endregion
 
-	#region Iternal methods
+	#region Internal methods
 
 	/// <summary>
 	/// Shrinks the panel and grid cells to 44 by 64 and resizes the match card templates to the

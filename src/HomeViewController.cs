@@ -215,7 +215,7 @@ public class HomeViewController : Panel
 		{
 			long timePackWaitTime = Singleton<InformationController>.Instance.GameData.TimePackWaitTimeInSeconds * 1000;
 			long timeSinceLastPackAvailable = Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - Singleton<InformationController>.Instance.UserInfo.statsInfo.timePackRewardAvailableDate.Value;
-			long timePackWaitTimeDuplicate = 2 * timePackWaitTime;
+			long twoPacksWaitTime = 2 * timePackWaitTime;
 			
 			if (timeSinceLastPackAvailable >= timePackWaitTime)
 			{
@@ -223,7 +223,7 @@ public class HomeViewController : Panel
 				timePackAvailableGo.SetActive(true);
 				packFilledGos[0].SetActive(true);
 				packEmptyGos[0].SetActive(false);
-				if (timeSinceLastPackAvailable >= timePackWaitTimeDuplicate)
+				if (timeSinceLastPackAvailable >= twoPacksWaitTime)
 				{
 					packFilledGos[1].SetActive(true);
 					packEmptyGos[1].SetActive(false);

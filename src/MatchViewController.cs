@@ -492,18 +492,18 @@ public class MatchViewController: Singleton<MatchViewController>, INavigatable
 	void UpdateCardNames ()
 	{
 
-		var localLastNoneCard = Match.GetLastLocalNotNoneAction ();
-		if (localLastNoneCard != null) {
-			localPlayedCardLabel.text = Localization.FixArabic(Localization.LocalizeKey(localLastNoneCard.GetPlayedCardTypeWithJoker().GetLocKey()));
+		var localLastNotNoneAction = Match.GetLastLocalNotNoneAction ();
+		if (localLastNotNoneAction != null) {
+			localPlayedCardLabel.text = Localization.FixArabic(Localization.LocalizeKey(localLastNotNoneAction.GetPlayedCardTypeWithJoker().GetLocKey()));
 			localPlayedCardPanel.ImmediateTransit (TransitionState.OPEN);
 
 		} else {
 			localPlayedCardPanel.ImmediateTransit(TransitionState.CLOSE);
 		}
 
-		var remoteLastNoneCard = Match.GetLastRemoteNotNoneAction ();
-		if (remoteLastNoneCard != null) {
-			remotePlayedCardLabel.text = Localization.FixArabic(Localization.LocalizeKey(remoteLastNoneCard.GetPlayedCardTypeWithJoker().GetLocKey()));
+		var remoteLastNotNoneAction = Match.GetLastRemoteNotNoneAction ();
+		if (remoteLastNotNoneAction != null) {
+			remotePlayedCardLabel.text = Localization.FixArabic(Localization.LocalizeKey(remoteLastNotNoneAction.GetPlayedCardTypeWithJoker().GetLocKey()));
 			remotePlayedCardPanel.ImmediateTransit(TransitionState.OPEN);
 		} else {
 			remotePlayedCardPanel.ImmediateTransit(TransitionState.CLOSE);

@@ -82,9 +82,9 @@ public class PackRewardViewController : Panel
         }
         book.transform.SetSiblingIndex(goldBookTemplate.transform.GetSiblingIndex() + 1);
         book.gameObject.SetActive(true);
-        var tutorialReward = packType.Equals(PackType.TUTORIAL) || packType.Equals(PackType.PLATINUM_LEVEL_UP);
+        var levelUpReward = packType.Equals(PackType.TUTORIAL) || packType.Equals(PackType.PLATINUM_LEVEL_UP);
 
-        if (tutorialReward)
+        if (levelUpReward)
         {
             titleLabel.text = Localization.FixArabic(Localization.LocalizeKey(LocKey.LEVEL_UP_REWARD_TITLE));
         }
@@ -155,15 +155,15 @@ public class PackRewardViewController : Panel
     void RescheduleTimePackNotifications()
     {
         long cooldownTimePackInMilliseconds = Singleton<InformationController>.Instance.GameData.TimePackWaitTimeInSeconds * 1000L;
-        long lastTimePackUse = Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - Singleton<InformationController>.Instance.UserInfo.statsInfo.timePackRewardAvailableDate.Value;
+        long timeSinceTimePackAvailable = Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - Singleton<InformationController>.Instance.UserInfo.statsInfo.timePackRewardAvailableDate.Value;
         long showPackTwoReadyAfter = cooldownTimePackInMilliseconds * 2;
 
         UTNotifications.Manager instance = UTNotifications.Manager.Instance;
         instance.CancelAllNotifications();
-        if(lastTimePackUse < cooldownTimePackInMilliseconds)
-            instance.ScheduleNotification((int)((cooldownTimePackInMilliseconds - lastTimePackUse) / 1000), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_TITLE), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_CONTENT));
-        if(lastTimePackUse < showPackTwoReadyAfter)
-            instance.ScheduleNotification((int)((showPackTwoReadyAfter - lastTimePackUse) / 1000), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_TITLE), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_2_READY_CONTENT), 1);
+        if(timeSinceTimePackAvailable < cooldownTimePackInMilliseconds)
+            instance.ScheduleNotification((int)((cooldownTimePackInMilliseconds - timeSinceTimePackAvailable) / 1000), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_TITLE), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_CONTENT));
+        if(timeSinceTimePackAvailable < showPackTwoReadyAfter)
+            instance.ScheduleNotification((int)((showPackTwoReadyAfter - timeSinceTimePackAvailable) / 1000), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_READY_TITLE), Localization.LocalizeKey(LocKey.NOTIFICATION_PACKS_2_READY_CONTENT), 1);
     }
 
     void OpenAndConsumeLevelUpTutorialReward()

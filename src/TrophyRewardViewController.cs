@@ -28,10 +28,10 @@ public class TrophyRewardViewController : MonoBehaviour
     private IEnumerator<float> _ShowTrophyReward(int amount, Vector3 startPos, Transform container, Action callback, int itemCount, float posSpread, float angleSpread, float baseSpeed, float accel)
     {
         int finalTrophyValue = Singleton<InformationController>.Instance.UserInfo.statsInfo.hardCurrency.Value + amount;
-        // Example: amount 47 over 20 items gives stepAmount 2 and reminder 7, which is added once
+        // Example: amount 47 over 20 items gives stepAmount 2 and remainder 7, which is added once
         // all items are done.
         int stepAmount = itemCount > 0 ? amount / itemCount : 0;
-        int reminder = amount - stepAmount * itemCount;
+        int remainder = amount - stepAmount * itemCount;
         List<RewardTrophy> trophyItems = new List<RewardTrophy>();
 
         for (int i = 0; i < itemCount; i++)
@@ -63,7 +63,7 @@ public class TrophyRewardViewController : MonoBehaviour
                 yield return 0;
         }
 
-        // add reminder to info
+        // add remainder to info
         if (skipRequest)
         {
             // On skip the value becomes the total computed before the animation started, replacing
@@ -72,7 +72,7 @@ public class TrophyRewardViewController : MonoBehaviour
         }
         else
         {
-            Singleton<InformationController>.Instance.UserInfo.statsInfo.hardCurrency.Value += reminder;
+            Singleton<InformationController>.Instance.UserInfo.statsInfo.hardCurrency.Value += remainder;
         }
 
         foreach (RewardTrophy i in trophyItems)

@@ -11,7 +11,7 @@ public class UserInfo
     public ObsCollection<KitPurchaseInfo> kitPurchaseInfoList;
     public ObsCollection<CardType> specialCardsDeck;
     public const string TUTORIAL_STEP = "TUTORIAL_STEP";
-    public const string FIRT_SESSION_TIME = "FIRST_SESSION_TIME";
+    public const string FIRST_SESSION_TIME = "FIRST_SESSION_TIME";
     public const string HAS_NEW_CARDS = "HAS_NEW_CARDS";
     public const string ARENA_NOTIFICATION_LAST_LEVEL = "ARENA_NOTIFICATION_LAST_LEVEL";
 
@@ -100,8 +100,8 @@ public class UserInfo
         get
         {
             var timeFromFirstDaily = Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - statsInfo.firstDailyRewardDate;
-            var milisecondsIn24 = TimeUtils.HoursToMilliseconds(24);
-            var timeRelativeToFirstDaily = (int)(timeFromFirstDaily / milisecondsIn24) + 1;
+            var millisecondsInDay = TimeUtils.HoursToMilliseconds(24);
+            var timeRelativeToFirstDaily = (int)(timeFromFirstDaily / millisecondsInDay) + 1;
 
             if (timeRelativeToFirstDaily > statsInfo.lastRedeemedDailyReward + 1)
             {
@@ -121,8 +121,8 @@ public class UserInfo
         get
         {
             var timeFromFirstDaily = Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - statsInfo.firstDailyRewardDate;
-            var milisecondsIn24 = TimeUtils.HoursToMilliseconds(24);
-            var timeRelativeToFirstDaily = (int)(timeFromFirstDaily / milisecondsIn24) + 1;
+            var millisecondsInDay = TimeUtils.HoursToMilliseconds(24);
+            var timeRelativeToFirstDaily = (int)(timeFromFirstDaily / millisecondsInDay) + 1;
             if (timeRelativeToFirstDaily > statsInfo.lastRedeemedDailyReward + 1)
             {
                 return true;

@@ -45,7 +45,7 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 	private const float MESSAGE_TIMEOUT_TIME = 5f;
 
 	private readonly Dictionary<long, ClientMessage> messagesAwaitingResponse = new Dictionary<long, ClientMessage>();
-	private readonly List<ClientMessage>             timeoutedMessages        = new List<ClientMessage>();
+	private readonly List<ClientMessage>             timedOutMessages         = new List<ClientMessage>();
 
 	private long currentMessageId = 1;
 
@@ -207,10 +207,10 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 
 			if (new TimeSpan(DateTime.UtcNow.Ticks - message.SentTime.Ticks).TotalSeconds > MESSAGE_TIMEOUT_TIME)
 			{
-				timeoutedMessages.Add(message);
+				timedOutMessages.Add(message);
 			}
 		}
-		foreach (ClientMessage message in timeoutedMessages)
+		foreach (ClientMessage message in timedOutMessages)
 		{
 			if (message.Callback != null)
 			{
@@ -219,7 +219,7 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 
 			messagesAwaitingResponse.Remove(message.messageId);
 		}
-		timeoutedMessages.Clear();
+		timedOutMessages.Clear();
 
 		if (Time.time - lastSendPingTime > SEND_PING_INTERVAL)
 		{
@@ -306,14 +306,14 @@ public class WebSocketEventManager : Singleton<WebSocketEventManager>
 
 	private void OnServerResponseMessage(ServerResponseMessage message)
 	{
-		ClientMessage messageCallback;
+		ClientMessage pendingRequest;
 		// Responses whose request already timed out or was already answered find no entry and are
 		// ignored.
-		if (messagesAwaitingResponse.TryGetValue(message.RequestMessageId, out messageCallback))
+		if (messagesAwaitingResponse.TryGetValue(message.RequestMessageId, out pendingRequest))
 		{
-			if (messageCallback.Callback != null)
+			if (pendingRequest.Callback != null)
 			{
-				messageCallback.Callback(message);
+				pendingRequest.Callback(message);
 			}
 
 			messagesAwaitingResponse.Remove(message.RequestMessageId);

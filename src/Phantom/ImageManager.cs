@@ -147,17 +147,17 @@ namespace Phantom
         {
             // The final true opens the stream for asynchronous I/O, and the stream is passed as
             // state so EndWriteCallback can finish and close it.
-            var theSourceFile = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, true);
+            var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, true);
 
-            theSourceFile.BeginWrite(writeArray, 0, writeArray.Length, new AsyncCallback(EndWriteCallback), theSourceFile);
+            fileStream.BeginWrite(writeArray, 0, writeArray.Length, new AsyncCallback(EndWriteCallback), fileStream);
         }
 
         public void EndWriteCallback(IAsyncResult result)
         {
-            FileStream theSourceFile = (FileStream)result.AsyncState;
+            FileStream fileStream = (FileStream)result.AsyncState;
             // EndWrite completes the pending write before Close releases the file handle.
-            theSourceFile.EndWrite(result);
-            theSourceFile.Close();
+            fileStream.EndWrite(result);
+            fileStream.Close();
         }
 
         private bool FileExists(string url)
