@@ -58,7 +58,7 @@ public class CardInfoViewController : Panel
 
         cardIcon.sprite = Singleton<ResourcesController>.Instance.GetSprite(type.GetSpriteName(true));
 
-        bool isSpecial = CardTypeExtensions.IsSpecial(type);
+        bool isSpecial = type.IsSpecial();
         assignButton.gameObject.SetActive(isSpecial && userInfo.cardInfos.ContainsKey(type) && !userInfo.specialCardsDeck.Contains(type));
         upgradeButton.gameObject.SetActive(!isSpecial);
 

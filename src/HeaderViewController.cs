@@ -122,18 +122,18 @@ public class HeaderViewController : MonoBehaviour, ILocalize
 				{
 					xpBoostLabel.gameObject.SetActive(true);
 					xpBoostLabel.text = Localization.FixArabic(Localization.LocalizeKey(LocKey.EXPERIENCE_BOOST) + " " + StringUtils.GetTimeString(secondsRemaining));
-					xpBoostRays.gameObject.SetActive(true);
+					xpBoostRays.SetActive(true);
 				}
 				else
 				{
 					xpBoostLabel.gameObject.SetActive(false);
-					xpBoostRays.gameObject.SetActive(false);
+					xpBoostRays.SetActive(false);
 				}
 			}
 			else
 			{
 				xpBoostLabel.gameObject.SetActive(false);
-				xpBoostRays.gameObject.SetActive(false);
+				xpBoostRays.SetActive(false);
 			}
 			yield return Timing.WaitForSeconds(1);
 		}

@@ -271,7 +271,7 @@ public class HomeViewController : Panel
 				{
 					goalPackReadyToOpenGo.SetActive(false);
 					goalPackAvailableGo.SetActive(true);
-					goalCountLabel.text = $"{statsInfo.goalsScored}/{10}";
+					goalCountLabel.text = $"{statsInfo.goalsScored}/10";
 					goalFillBarImage.fillAmount = statsInfo.goalsScored / 10.0f;
 				}
 			}

@@ -28,10 +28,10 @@ public class JokerChooserViewController : MonoBehaviour
 	{
 		panel.Open(null);
 		this.callback = callback;
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		float cardDistance = DISTANCE;
-		if(aspect < (float)9/(float)16)
-			cardDistance = cardDistance * aspect / ((float)9 / (float)16);
+		if(aspect < 9f / 16f)
+			cardDistance = cardDistance * aspect / (9f / 16f);
 		float xPosFirst = -(cardTypes.Count * cardDistance) / 2;
 		xPosFirst += cardDistance / 2;
 		int j = 0;

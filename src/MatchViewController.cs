@@ -582,7 +582,7 @@ public class MatchViewController: Singleton<MatchViewController>, INavigatable
 			}
 
 			var action = ActionFactory.Instance.CreatePlayCardAction (gameMsg);
-			var player = Match.GetPlayer (((PlayTurnGameMessage)msg).actionOriginId);
+			var player = Match.GetPlayer (gameMsg.actionOriginId);
 
 			Match.AddActionToQueue(action);
 			Debug.Log("created action " + action + " and added to " + player);

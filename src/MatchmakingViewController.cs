@@ -113,7 +113,7 @@ public class MatchmakingViewController : Panel
 					if (readyToStartResult == MatchmakingResult.CONNECTION_LOST)
 					{
 						ClosePanel(false);
-						Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_CONNECTION_FAILED, new AlertButton[] { AlertButton.Ok(null) });
+						Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_CONNECTION_FAILED, AlertButton.Ok());
 					}
 				});
 			});
@@ -121,7 +121,7 @@ public class MatchmakingViewController : Panel
 		else if (result == MatchmakingResult.DIDNT_JOIN_QUEUE)
 		{
 			ClosePanel(false);
-			Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_CONNECTION_FAILED, new AlertButton[] { AlertButton.Ok(null) });
+			Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_CONNECTION_FAILED, AlertButton.Ok());
 		}
 		else if (result == MatchmakingResult.MATCH_STARTED)
 		{
@@ -142,7 +142,7 @@ public class MatchmakingViewController : Panel
 		else if (result == MatchmakingResult.MATCH_FAILED_TO_START)
 		{
 			ClosePanel(false);
-			Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.MATCH_FAILED_TO_START, new AlertButton[] { AlertButton.Ok(null) });	
+			Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.MATCH_FAILED_TO_START, AlertButton.Ok());	
 		}
 	}
 

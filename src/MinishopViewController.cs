@@ -43,7 +43,7 @@ public class MinishopViewController : Panel
 			}
 			else
 			{
-				Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_REWARD_NOT_GIVEN, new AlertButton[] { AlertButton.Ok(null) });
+				Singleton<AlertViewController>.Instance.ShowLocalized(LocKey.ERROR_REWARD_NOT_GIVEN, AlertButton.Ok());
 			}
 		});
 	}

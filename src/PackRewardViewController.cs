@@ -46,8 +46,7 @@ public class PackRewardViewController : Panel
 
     void Start()
     {
-        UTNotifications.Manager instance = UTNotifications.Manager.Instance;
-        instance.Initialize(false);
+        UTNotifications.Manager.Instance.Initialize(false);
         RescheduleTimePackNotifications();
     }
 

@@ -658,13 +658,13 @@ public class PlayTurnAction : PlayerAction
         if (offensivePlayer.BallStage < 3)
         {
             offensivePlayer.ResetStage();
-            swapTurn = defenderHasTurn ? true : false;
+            swapTurn = defenderHasTurn;
             playFinished = true;
         }
         else if (offensivePlayer.BallStage == 3)
         {
             offensivePlayer.hasFreeKick = true;
-            swapTurn = defenderHasTurn ? true : false;
+            swapTurn = defenderHasTurn;
             playFinished = true;
         }
         else if (offensivePlayer.BallStage == 4)
@@ -672,7 +672,7 @@ public class PlayTurnAction : PlayerAction
             Debug.Log("PENAL!!");
 
             offensivePlayer.hasLuckChoice = true;
-            swapTurn = defenderHasTurn ? true : false;
+            swapTurn = defenderHasTurn;
         }
     }
 
@@ -740,23 +740,23 @@ public class PlayTurnAction : PlayerAction
         {
             case LuckOutcomeType.GOL:
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(_LuckGoal(), "match"));
-                swapTurn = defenderHasTurn ? false : true;
+                swapTurn = !defenderHasTurn;
                 break;
             case LuckOutcomeType.PALO:
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(_LuckPalo(), "match"));
-                swapTurn = defenderHasTurn ? true : false;
+                swapTurn = defenderHasTurn;
                 break;
             case LuckOutcomeType.ATAJADA:
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(_LuckAtajada(), "match"));
-                swapTurn = defenderHasTurn ? false : true;
+                swapTurn = !defenderHasTurn;
                 break;
             case LuckOutcomeType.REBOTE:
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(_LuckRebote(), "match"));
-                swapTurn = defenderHasTurn ? true : false;
+                swapTurn = defenderHasTurn;
                 break;
             case LuckOutcomeType.CORNER:
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(_LuckCorner(), "match"));
-                swapTurn = defenderHasTurn ? true : false;
+                swapTurn = defenderHasTurn;
                 break;
             default:
                 Debug.LogError("Invalid OutcomeType " + OutcomeType);

@@ -71,7 +71,7 @@ public class ProfileViewController : Panel
         UserController.ChangeProfilePicture(pictureId, (UserServiceResult result) =>
         {
             if (result != UserServiceResult.Ok)
-                Singleton<AlertViewController>.Instance.ShowLocalized(UserServiceResultMethods.GetLocKey(result), AlertButton.Ok());
+                Singleton<AlertViewController>.Instance.ShowLocalized(result.GetLocKey(), AlertButton.Ok());
         });
     }
 
@@ -87,7 +87,7 @@ public class ProfileViewController : Panel
         UserController.ChangeAlias(newAlias, (UserServiceResult result) =>
         {
             if (result != UserServiceResult.Ok)
-                Singleton<AlertViewController>.Instance.ShowLocalized(UserServiceResultMethods.GetLocKey(result), AlertButton.Ok());
+                Singleton<AlertViewController>.Instance.ShowLocalized(result.GetLocKey(), AlertButton.Ok());
         });
     }
 }

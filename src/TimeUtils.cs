@@ -5,9 +5,8 @@ public static class TimeUtils
 {
     public static DateTime GetUtcDateTime(long date) 
     {
-        DateTime centuryBegin = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        DateTime currentDate = centuryBegin.AddMilliseconds((double)date);
-        return currentDate;
+        DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        return epochStart.AddMilliseconds(date);
     }
     /// <summary>
     /// whats the current time? in unix milliseconds

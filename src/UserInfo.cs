@@ -149,7 +149,7 @@ public class UserInfo
         get
         {
             var goalPackWaitTime = Singleton<InformationController>.Instance.GameData.GoalPackWaitTimeInSeconds * 1000L;
-            return Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - statsInfo.goalPackAvailableDate >= goalPackWaitTime && !(statsInfo.goalsScored < 10);
+            return Singleton<InformationController>.Instance.GameData.GetCurrentServerTimeInMilliseconds() - statsInfo.goalPackAvailableDate >= goalPackWaitTime && statsInfo.goalsScored >= 10;
         }
     }
 

@@ -43,11 +43,6 @@ namespace UnityEngine
             get { return rectTransform; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public SceneManagement.Scene scene
         {
             get { return new SceneManagement.Scene(dontDestroyOnLoad ? "DontDestroyOnLoad" : sceneName); }
