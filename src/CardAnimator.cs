@@ -241,11 +241,6 @@ public class CardAnimator : MonoBehaviour
         }, null);
     }
 
-    public void ShowModifier(int value)
-    {
-        ShowModifier((CARD_MODIFIER_TYPE)value);
-    }
-
     /// <summary>
     /// Shows the change of power on the card, e.g. "-2": the negative (or positive) modifier label
     /// of a common card opens and stays until the card's view is reset.

@@ -242,7 +242,7 @@ public class PlayCardTool : LocalPlayerTool
         if(specialCardType == CardType.PRESION)
         {
             CardAnimator commonCardAnimator = Singleton<MatchViewController>.Instance.GetCardItem(Singleton<MatchViewController>.Instance.Match.GetLastAction().CardInfo.Id).GetComponent<CardAnimator>();
-            commonCardAnimator.ShowModifier(-2);
+            commonCardAnimator.ShowModifier(CARD_MODIFIER_TYPE.MINUS_TWO);
         }
 
         matchViewController.UpdatePulse(specialCardType);

@@ -412,7 +412,7 @@ public class MatchPlayer : MonoBehaviour
             return null;
         }
         
-        int slot = Random.Range(0, 6);
+        int slot = Random.Range(0, COMMON_CARD_HAND_SIZE);
         while (true)
         {
             foreach (var card in commonCards)
@@ -425,7 +425,7 @@ public class MatchPlayer : MonoBehaviour
                     }
                 }
             }
-            slot = (slot + 1) % 6;
+            slot = (slot + 1) % COMMON_CARD_HAND_SIZE;
         }
     }
 

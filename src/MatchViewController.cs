@@ -309,7 +309,7 @@ public class MatchViewController: Singleton<MatchViewController>, INavigatable
 
 		match.StartingPlayer = match.GetPlayer (matchInfo.InitialPlayer);
 
-		match.HandSize = 6;
+		match.HandSize = MatchPlayer.COMMON_CARD_HAND_SIZE;
 		match.IsTutorial = tutorial;
 
 		return match;

@@ -186,7 +186,7 @@ public class TutorialViewController : Singleton<TutorialViewController>
             yield return 0;
         }
 
-        match.HandSize = 6;
+        match.HandSize = MatchPlayer.COMMON_CARD_HAND_SIZE;
         
         while (match.CurrentAction == null)
         {
